@@ -590,6 +590,7 @@ namespace NorreLix
                 doc.Load(FileName);
 
                 child = doc.ChildNodes[1];
+                intFieldCount = 0;
                 foreach (XmlNode children in child.ChildNodes)
                 {
                     if (children.Name.ToUpper() == "CONNECTION") strConnectionString = children.InnerText;
@@ -686,6 +687,8 @@ namespace NorreLix
                                             if (BaseTypesCollection.ContainsKey(fieldchild.InnerXml))
                                             {
                                                 //Yes, so don't reload available base types
+                                                FieldArray[Index].KeepIndex = (int)BaseTypesCollection[fieldchild.InnerXml];
+                                                BaseTypes[FieldArray[Index].KeepIndex].CopyTo(FieldArray[Index].chrKeepBaseType, 0);
                                                 continue;
                                             }
                                             //No, so we didn't already fetched this keep list from docBaseType
@@ -700,6 +703,7 @@ namespace NorreLix
                                             }
 
 
+                                            Array.Clear(BaseType, 0, BaseType.Length);
                                             LoadBaseType(BaseTypeKeep, BaseType);
                                             BaseTypes[BaseTypesCollection.Count] = new char[BaseType.Length];
 
@@ -773,6 +777,7 @@ namespace NorreLix
                 doc.LoadXml(XMLProfile);
 
                 child = doc.ChildNodes[1];
+                intFieldCount = 0;
                 foreach (XmlNode children in child.ChildNodes)
                 {
                     if (children.Name.ToUpper() == "CONNECTION") strConnectionString = children.InnerText;
@@ -868,6 +873,8 @@ namespace NorreLix
                                             if (BaseTypesCollection.ContainsKey(fieldchild.InnerXml))
                                             {
                                                 //Yes, so don't reload available base types
+                                                FieldArray[Index].KeepIndex = (int)BaseTypesCollection[fieldchild.InnerXml];
+                                                BaseTypes[FieldArray[Index].KeepIndex].CopyTo(FieldArray[Index].chrKeepBaseType, 0);
                                                 continue;
                                             }
                                             //No, so we didn't already fetched this keep list from docBaseType
@@ -882,6 +889,7 @@ namespace NorreLix
                                             }
 
 
+                                            Array.Clear(BaseType, 0, BaseType.Length);
                                             LoadBaseType(BaseTypeKeep, BaseType);
                                             BaseTypes[BaseTypesCollection.Count] = new char[BaseType.Length];
 

@@ -143,6 +143,8 @@ namespace NorreLix
 				WFxdc.Load(FileName);
 				XmlNode WFxnTop;
 				WFxnTop=WFxdc.ChildNodes[1];
+				this.intINFieldCount=0;
+				this.intOUTFieldCount=0;
 				foreach (XmlNode xnSection in WFxnTop.ChildNodes)
 				{
 					
