@@ -2,6 +2,9 @@ using System.IO;
 using NorreLix;
 using Xunit;
 
+// Tests change the current folder and write beside it, so they run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace NorreLix.Tests
 {
     public class BaseTypeControlerTests
