@@ -1600,10 +1600,10 @@ namespace NorreLix
                         else
                         {
                             if (TempPath.Trim().Length == 0)
-                                TempPath = "C:\\";
+                                TempPath = Path.GetTempPath();
                             else
                             {
-                                if (!TempPath.EndsWith("\\")) TempPath += "\\";
+                                if (!TempPath.EndsWith(Path.DirectorySeparatorChar.ToString())) TempPath += Path.DirectorySeparatorChar;
                             }
                             stwr = new StreamWriter(TempPath + stTableName, false, TMCFileEncoding);
                             
