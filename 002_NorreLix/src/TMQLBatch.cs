@@ -358,10 +358,9 @@ namespace NorreLix
                                 {
                                     AllCommandsIndex++;
 
-                                    if (strLine.ToUpper().StartsWith(IDCommand))
+                                    if (strLine.ToUpper().StartsWith(IDCommand) && (IDCommand == "_" || strLine.Length == IDCommand.Length || !char.IsLetterOrDigit(strLine[IDCommand.Length])))
                                     {
                                         bNewLineIsCommand = true;
-                                        strCommand = IDCommand;
                                         blCurrentLine = new TMQLBatchLine();
                                         blCurrentLine.CommandLine = strNormalizedLine;
                                         blCurrentLine.Command = strCommand.ToUpper();
@@ -370,6 +369,8 @@ namespace NorreLix
                                         blCurrentLine.Index = NormalizedLines.Count + 1;
                                         NormalizedLines.Add(blCurrentLine);
                                         intNormalizedLineStart = intLineIndex;
+                                        strCommand = IDCommand;
+                                        if (strCommand == "INSERT") bInsertCanHaveExtensions = CheckLineForExtensions(strLine.ToUpper(), (strLine.IndexOf(strCommand) + 2), InsertExtensions);
 
                                         strNormalizedLine = strLine;
                                         // Indexes above 8 are ERROR, REPORT and the variable

@@ -157,6 +157,7 @@ namespace NorreLix
                         Command.WhereClauseDLLName = DLLNameStartsWith + "WhereCore.dll";
                     }
                 }
+                Command.From = Command.From.Trim();
                 }
             catch(Exception ex)
             {
@@ -3831,12 +3832,12 @@ namespace NorreLix
             // Invoke compilation
             System.CodeDom.Compiler.CompilerResults oCompilerResults = oICodeComplier.CompileAssemblyFromSource(oCompilerParameters, Functions);
             
-            if (oCompilerResults.Errors.Count > 0)
+            if (oCompilerResults.Errors.HasErrors)
             {
                 string TempErrorString=" Parameter Function Error:\n";
                 foreach (System.CodeDom.Compiler.CompilerError oCompilerError in oCompilerResults.Errors)
                 {
-                    
+                    if (oCompilerError.IsWarning) continue;
                     try
                     {
                         TMStructuredError TM_Error=null;
@@ -4106,12 +4107,12 @@ namespace NorreLix
             // Invoke compilation
             System.CodeDom.Compiler.CompilerResults oCompilerResults = oICodeComplier.CompileAssemblyFromSource(oCompilerParameters, CSCode);
             
-            if (oCompilerResults.Errors.Count > 0)
+            if (oCompilerResults.Errors.HasErrors)
             {
                 string TempErrorString="\n Invalid Where Clause:\n";
                 foreach (System.CodeDom.Compiler.CompilerError oCompilerError in oCompilerResults.Errors)
                 {
-                    
+                    if (oCompilerError.IsWarning) continue;
                     try
                     {
                         TMStructuredError TM_Error =null;
