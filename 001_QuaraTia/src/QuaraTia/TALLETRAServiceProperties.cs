@@ -264,7 +264,7 @@ namespace QuaraTia
 
         #region PAYABLES - GENERIC PROPERTIES
         
-        [ReadOnly(false), Category("Payables "), Description("Indicates whether or not subcontractors can charge flat rate for the service  (Boolean value True / False)"), DefaultValue("")]
+        [ReadOnly(false), Category("Payables"), Description("Indicates whether or not subcontractors can charge flat rate for the service  (Boolean value True / False)"), DefaultValue("")]
         public bool APFlatRateEnabled
         {
             get { return blAPFlatRateEnabled; }
@@ -438,13 +438,13 @@ namespace QuaraTia
                         MSSQLConn.Open();
 
                         //Check if HDR info exists
-                        strTemp = "select count(*) from " + TableName + " where DisplaylID = " + intDisplayID.ToString();
+                        strTemp = "select count(*) from " + TableName + " where HDRDisplayID = " + intDisplayID.ToString();
                         MSSQLComm = new SqlCommand(strTemp, MSSQLConn);
 
                         intTemp = (int)MSSQLComm.ExecuteScalar();
 
                         if (intTemp > 0)
-                            strTemp = "UPDATE " + TableName + " set " + UpdateMapping + "' where DisplayID = " + intDisplayID.ToString();
+                            strTemp = "UPDATE " + TableName + " set " + UpdateMapping + "' where HDRDisplayID = " + intDisplayID.ToString();
                         else
                             strTemp = "INSERT INTO " + TableName + " (" + InsertFields + ") values(" + InsertValues + "')";
 

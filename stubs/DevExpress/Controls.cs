@@ -1,0 +1,9 @@
+// Stand-in for DevExpress.XtraEditors.Controls.TextEditStyles (DevExpress WinForms, not available here).
+namespace DevExpress.XtraEditors.Controls
+{
+    public enum TextEditStyles
+    {
+        Standard,
+        DisableTextEditor
+    }
+}
