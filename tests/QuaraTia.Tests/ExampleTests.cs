@@ -5,6 +5,7 @@ using Xunit;
 
 namespace QuaraTia.Tests
 {
+    [Collection("Windows Forms")]
     public class ExampleTests
     {
         [Fact]
