@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using NorreLix;
+using Xunit;
+
+namespace NorreLix.Tests
+{
+    public class BatchTests
+    {
+        // A fresh folder with data.txt and its data.tmc beside it.
+        static string DataFolder()
+        {
+            string d = Path.Combine(Path.GetTempPath(), "tmqlb_" + Path.GetRandomFileName());
+            Directory.CreateDirectory(d);
+            File.WriteAllText(Path.Combine(d, "data.txt"), "Ann,Paris,10\nBob,Oslo,20\n");
+            File.WriteAllText(Path.Combine(d, "data.tmc"), Profile(d + "/data.txt"));
+            return d;
+        }
+
+        static string Profile(string dataFile)
+        {
+            string fields = "";
+            foreach (string f in new[] { "Name", "City", "Amount" })
+                fields += "<Field name=\"" + f + "\"><Start>0</Start><End>0</End><Length>10</Length><Null>Yes</Null></Field>";
+            return "<?xml version=\"1.0\"?><Source name=\"data\"><Connection>" + dataFile + "</Connection><Type>DELIMITED</Type>"
+                + "<Delimiter>,</Delimiter><NamesInFirstLine>false</NamesInFirstLine><Fields>" + fields + "</Fields></Source>";
+        }
+
+        static TMQLBatch Run(string d, string[] script, Action<TMQLBatch> setup = null)
+        {
+            var b = new TMQLBatch(null, null, null);
+            b.DLLTempPath = d + "/code/";
+            if (setup != null) setup(b);
+            Assert.True(b.CheckBatch(script), Rows(b.Errors));
+            b.Execute();
+            return b;
+        }
+
+        static string Rows(System.Data.DataTable t)
+        {
+            string s = "";
+            foreach (System.Data.DataRow r in t.Rows) s += string.Join("|", r.ItemArray) + "\n";
+            return s;
+        }
+
+        [Fact]
+        public void RunReportsStatisticsAndNamesTheFailedStatement()
+        {
+            string d = DataFolder();
+            TMQLBatch b = Run(d, new[] {
+                "SELECT Name, City FROM " + d + "/data.tmc",
+                "",
+                "UPDATE " + d + "/data.tmc SET Amount = \"7\"",
+                "",
+                "REPORT \"done\"" });
+            Assert.False(b.ExecutionFailed, Rows(b.Errors));
+            Assert.Equal(0, b.Errors.Rows.Count);
+            Assert.Equal(3, b.Statistics.Rows.Count);
+            Assert.Equal("2|2", b.Statistics.Rows[0]["Scanned"] + "|" + b.Statistics.Rows[0]["Processed"]);
+            Assert.Equal("2|2", b.Statistics.Rows[1]["Scanned"] + "|" + b.Statistics.Rows[1]["Processed"]);
+            Assert.Equal("UPDATE " + d + "/data.tmc SET Amount = \"7\"", b.Statistics.Rows[1]["Query"]);
+            Assert.Equal("done", b.ReportLines.Rows[0][0]);
+            Assert.Contains("Ann,Paris,7", File.ReadAllText(d + "/data.txt"));
+            Assert.Equal("Execute Query End|OK", b.Activity.Rows[b.Activity.Rows.Count - 1][0] + "|" + b.Activity.Rows[b.Activity.Rows.Count - 1][2]);
+
+            TMQLBatch f = Run(d, new[] {
+                "SELECT Name FROM " + d + "/data.tmc",
+                "",
+                "ERROR \"stop\"",
+                "",
+                "REPORT \"never\"" });
+            Assert.True(f.ExecutionFailed);
+            Assert.Equal("Error|Execute|3|3|CUSTOM |stop\n", Rows(f.Errors));
+            Assert.Equal(2, f.Statistics.Rows.Count);
+            Assert.Equal(0, f.ReportLines.Rows.Count);
+        }
+    }
+}
