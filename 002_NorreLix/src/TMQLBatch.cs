@@ -1033,9 +1033,9 @@ namespace NorreLix
                             // Connection types starting with FIX or DEL are disk files (Type 0):
                             // Name is the connection and the connection string is the file path.
                             // Everything else is Type 1: the connection string is the connection
-                            // and TableName is the destination. The type must have at least three
-                            // characters, or Substring throws.
-                            if (OneCommand.ParsedStatament.Connection.Type.ToUpper().Substring(0, 3) == "FIX" || OneCommand.ParsedStatament.Connection.Type.ToUpper().Substring(0, 3) == "DEL")
+                            // and TableName is the destination. ERROR, REPORT and variables have
+                            // an empty type and are Type 1, so they are not backed up.
+                            if (OneCommand.ParsedStatament.Connection.Type.ToUpper().StartsWith("FIX") || OneCommand.ParsedStatament.Connection.Type.ToUpper().StartsWith("DEL"))
                             {
                                 TMQLBDSource.Type = 0;
                                 TMQLBDSource.Connection = OneCommand.ParsedStatament.Connection.Name;
@@ -1102,7 +1102,7 @@ namespace NorreLix
             }
             else
             {
-                if (ParsedStatament.Connection.Type.ToUpper().Substring(0, 3) == "FIX" || ParsedStatament.Connection.Type.ToUpper().Substring(0, 3) == "DEL")
+                if (ParsedStatament.Connection.Type.ToUpper().StartsWith("FIX") || ParsedStatament.Connection.Type.ToUpper().StartsWith("DEL"))
                 {
                     TMQLBDSource.Type = 0;
                     TMQLBDSource.Connection = ParsedStatament.Connection.Name;
@@ -1206,10 +1206,10 @@ namespace NorreLix
                             break;
                         case "INSERT":
                             // An INSERT into a missing file creates it, so restoring means
-                            // deleting it. This is decided when LoadBackup runs, so it must be
-                            // called before execution.
+                            // deleting it, but not its .tmc, which existed before. This is decided
+                            // when LoadBackup runs, so it must be called before execution.
                             if (System.IO.File.Exists(TMQLBDS.Destination)) { TMQLBRE.Action = (int)BackupRestoreAction.Copy; }
-                            else TMQLBRE.Action = (int)BackupRestoreAction.Delete;
+                            else { TMQLBRE.Action = (int)BackupRestoreAction.Delete; TMQLBRE.IncludeConnection = false; }
                             break;
                         case "TMVJOIN":
                             TMQLBRE.Action = (int)BackupRestoreAction.Copy;
@@ -1277,7 +1277,7 @@ namespace NorreLix
                         break;
                     case "INSERT":
                         if (System.IO.File.Exists(TMQLBDS.Destination)) { TMQLBRE.Action = (int)BackupRestoreAction.Copy; }
-                        else TMQLBRE.Action = (int)BackupRestoreAction.Delete;
+                        else { TMQLBRE.Action = (int)BackupRestoreAction.Delete; TMQLBRE.IncludeConnection = false; }
                         break;
                     case "TMVJOIN":
                         TMQLBRE.Action = (int)BackupRestoreAction.Copy;

@@ -26,13 +26,13 @@ namespace NorreLix.Tests
                 + "<Delimiter>,</Delimiter><NamesInFirstLine>false</NamesInFirstLine><Fields>" + fields + "</Fields></Source>";
         }
 
-        static TMQLBatch Run(string d, string[] script, Action<TMQLBatch> setup = null)
+        static TMQLBatch Run(string d, string[] script, Action<TMQLBatch> setup = null, bool execute = true)
         {
             var b = new TMQLBatch(null, null, null);
             b.DLLTempPath = d + "/code/";
             if (setup != null) setup(b);
             Assert.True(b.CheckBatch(script), Rows(b.Errors));
-            b.Execute();
+            if (execute) b.Execute();
             return b;
         }
 
@@ -73,6 +73,45 @@ namespace NorreLix.Tests
             Assert.Equal("Error|Execute|3|3|CUSTOM |stop\n", Rows(f.Errors));
             Assert.Equal(2, f.Statistics.Rows.Count);
             Assert.Equal(0, f.ReportLines.Rows.Count);
+        }
+
+        // The caller's transaction: list the files, back them up, run, restore when the run failed.
+        // With late binding the batch backs up each statement itself as it runs.
+        static TMQLBatch RunTransaction(string d, string[] script, bool late)
+        {
+            TMQLBatch b = Run(d, script, t => { t.Transactional = true; t.LateBinding = late; t.BackupPath = d + "/backup/"; }, false);
+            b.LoadDataSources();
+            b.LoadBackup();
+            b.Backup();
+            b.Execute();
+            if (b.ExecutionFailed) b.Restore();
+            return b;
+        }
+
+        [Fact]
+        public void TransactionalRunIsRestoredWhenItFails()
+        {
+            string d = DataFolder();
+            byte[] before = File.ReadAllBytes(d + "/data.txt");
+            File.WriteAllText(d + "/new.tmc", Profile(d + "/new.txt"));
+            foreach (bool late in new[] { false, true })
+            {
+                TMQLBatch f = RunTransaction(d, new[] {
+                    "UPDATE " + d + "/data.tmc SET Amount = \"7\"",
+                    "",
+                    "INSERT Name, City, Amount INTO " + d + "/new.tmc VALUES('Eve','Rome','50')",
+                    "",
+                    "ERROR \"stop\"" }, late);
+                Assert.True(f.ExecutionFailed);
+                Assert.Equal("CUSTOM ", f.Errors.Rows[0]["Code"]);
+                Assert.Equal(before, File.ReadAllBytes(d + "/data.txt"));
+                Assert.False(File.Exists(d + "/new.txt"));
+                Assert.True(File.Exists(d + "/new.tmc"));
+            }
+
+            TMQLBatch ok = RunTransaction(d, new[] { "UPDATE " + d + "/data.tmc SET Amount = \"7\"" }, false);
+            Assert.False(ok.ExecutionFailed, Rows(ok.Errors));
+            Assert.Contains("Ann,Paris,7", File.ReadAllText(d + "/data.txt"));
         }
     }
 }
