@@ -113,5 +113,21 @@ namespace NorreLix.Tests
             Assert.False(ok.ExecutionFailed, Rows(ok.Errors));
             Assert.Contains("Ann,Paris,7", File.ReadAllText(d + "/data.txt"));
         }
+
+        [Fact]
+        public void LateBindingReadsAFileAnEarlierStatementCreates()
+        {
+            string d = DataFolder();
+            string[] script = {
+                "TMFILE COPY FROM " + d + "/data.txt INTO " + d + "/copy.txt",
+                "",
+                "SELECT FIELD0, FIELD1 FROM " + d + "/copy.txt(_Template_3_COMMA)" };
+            Assert.False(new TMQLBatch(null, null, null).CheckBatch(script));
+            TMQLBatch b = Run(d, script, t => t.LateBinding = true);
+            Assert.False(b.ExecutionFailed, Rows(b.Errors));
+            System.Data.DataTable r = b.ExecutingObject.ResultTable;
+            Assert.Equal(2, r.Rows.Count);
+            Assert.Equal("Bob|Oslo", r.Rows[1]["FIELD0"] + "|" + r.Rows[1]["FIELD1"]);
+        }
     }
 }
