@@ -1734,7 +1734,7 @@ namespace NorreLix
                         TMQLExec.Execute(TMQLStatement, TMQLStatementExt, false,strExecPath);
                     }
                     else TMQLExec.Execute(TMQLStatement, TMQLStatementExt, true, strExecPath);//regular execution - dlls must be removed
-                    if (TMQLStatement.KeepDLLs || TMQLStatement.KeepDLLs) this.WSActiveDLLs = TMQLExec.WSActiveDLLs;
+                    if (TMQLStatement.KeepDLLs || (TMQLStatementExt != null && TMQLStatementExt.KeepDLLs)) this.WSActiveDLLs = TMQLExec.WSActiveDLLs;
                     BatchVariables = TMQLExec.BatchVariables;
                     BatchReport = TMQLExec.BatchReport;
                     UpdateStatistics(TMQLExec.Statistics.StartTime, TMQLExec.Statistics.EndTime,

@@ -114,7 +114,7 @@ namespace NorreLix
         // Path to DLLs folder where code will be generated.
         [System.ComponentModel.DescriptionAttribute("TMQL Execute Path")]
         [System.ComponentModel.CategoryAttribute("Appearance")]
-        public string DLLFolderPath { get { return strDLLFolderPath; } set { strDLLFolderPath = value.Trim(); if (!strDLLFolderPath.EndsWith("\\")) strDLLFolderPath = value.Trim() + "\\"; } }
+        public string DLLFolderPath { get { return strDLLFolderPath; } set { strDLLFolderPath = value.Trim(); if (!strDLLFolderPath.EndsWith(Path.DirectorySeparatorChar.ToString())) strDLLFolderPath = value.Trim() + Path.DirectorySeparatorChar; } }
         // Generated Where Clause dll file name in the form \DLLs\where#.dll
         [System.ComponentModel.CategoryAttribute("Appearance")]
         [System.ComponentModel.DescriptionAttribute("TMQL Where Clause Code")]
@@ -179,9 +179,10 @@ namespace NorreLix
                         {
                             CompileWhereClause(INStatement);
                         }
+                        else strInstring = new object[Assembly.LoadFrom(strDLLFolderPath.Trim() + INStatement.CommandParsed.WhereClauseDLLName).GetType("TMQLWhereClassLibrary.Where").GetMethod("Execute").GetParameters().Length];
                         // The WHERE DLL is registered with the parameter count taken from
                         // strInstring. CompileWhereClause sizes strInstring, so when it runs, it
-                        // must run before this line.
+                        // must run before this line; a DLL already built gives its own count.
                         if (!WSActiveDLLs.Exists(strDLLFolderPath.Trim() + INStatement.CommandParsed.WhereClauseDLLName)) WSActiveDLLs.LoadSingle(strDLLFolderPath.Trim() + INStatement.CommandParsed.WhereClauseDLLName, strInstring.Length);
                     }
                     if ((INStatementExt != null) && (INStatementExt.CommandParsed.FunctionExists))
@@ -198,6 +199,7 @@ namespace NorreLix
                         {
                             CompileWhereClause(INStatementExt);
                         }
+                        else strInstring = new object[Assembly.LoadFrom(strDLLFolderPath.Trim() + INStatementExt.CommandParsed.WhereClauseDLLName).GetType("TMQLWhereClassLibrary.Where").GetMethod("Execute").GetParameters().Length];
                         if (!WSActiveDLLs.Exists(strDLLFolderPath.Trim() + INStatementExt.CommandParsed.WhereClauseDLLName)) WSActiveDLLs.LoadSingle(strDLLFolderPath.Trim() + INStatementExt.CommandParsed.WhereClauseDLLName, strInstring.Length);
                     }
                 }
@@ -2604,12 +2606,13 @@ namespace NorreLix
                         string src = INStatement.CommandParsed.WhereClauseC;
                         compres = compiler1.CompileAssemblyFromSource(cp1, src);
 
-                        if (compres.Errors.Count > 0)
+                        if (compres.Errors.HasErrors)
                         {
 
                             errors = "\n Invalid Where Clause:\n";
                             foreach (System.CodeDom.Compiler.CompilerError compError in compres.Errors)
                             {
+                                if (compError.IsWarning) continue;
                                 try
                                 {
                                     ss = new TMStructuredError();
@@ -2817,11 +2820,12 @@ namespace NorreLix
                 // produce the same parameter names.
                 s = INStatement.CommandParsed.FunctionC.Replace("@@RowID", "_RowID");
                 System.CodeDom.Compiler.CompilerResults results = compiler.CompileAssemblyFromSource(parameters, s);
-                if (results.Errors.Count > 0)
+                if (results.Errors.HasErrors)
                 {
                     string errors = " Parameter Function Error:\n";
                     foreach (System.CodeDom.Compiler.CompilerError compError in results.Errors)
                     {
+                        if (compError.IsWarning) continue;
                         errors = errors + compError.ToString() + "\n";
                         INStatement.CommandParsed.AddStructuredError(0, "Execute", "Command", -1, -1, compError.ErrorNumber, compError.ErrorText);
                     }

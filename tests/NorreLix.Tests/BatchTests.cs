@@ -129,5 +129,42 @@ namespace NorreLix.Tests
             Assert.Equal(2, r.Rows.Count);
             Assert.Equal("Bob|Oslo", r.Rows[1]["FIELD0"] + "|" + r.Rows[1]["FIELD1"]);
         }
+
+        // One run of the script file with kept DLLs, as a workspace runs it.
+        static TMQLBatch RunKept(string d, string scriptFile)
+        {
+            var b = new TMQLBatch(null, null, null);
+            b.DLLTempPath = d + "/code/";
+            b.DLLNameStartsWith = "WS";
+            b.LastModified = File.GetLastWriteTime(scriptFile);
+            b.WSActiveDLLs = new BatchDLLs { BatchFile = scriptFile };
+            if (b.CheckBatch(File.ReadAllLines(scriptFile))) b.Execute();
+            return b;
+        }
+
+        [Fact]
+        public void KeptDLLsAreReusedUntilTheScriptChanges()
+        {
+            string d = DataFolder();
+            string script = d + "/job.tmql", dll = d + "/code/WS1WhereCore.dll";
+            File.WriteAllText(script, "SELECT Name, Name.ToUpper() AS Big FROM " + d + "/data.tmc WHERE City == \"Oslo\"\n");
+            File.SetLastWriteTime(script, DateTime.Now.AddMinutes(-1));
+            TMQLBatch first = RunKept(d, script);
+            Assert.False(first.ExecutionFailed, Rows(first.Errors));
+            Assert.True(first.WSActiveDLLs.Exists(dll));
+            Assert.True(first.WSActiveDLLs.Exists(d + "/code/WS1FnCore.dll"));
+            DateTime built = File.GetLastWriteTimeUtc(dll);
+
+            TMQLBatch second = RunKept(d, script);
+            Assert.False(second.ExecutionFailed, Rows(second.Errors));
+            Assert.Equal(built, File.GetLastWriteTimeUtc(dll));
+            Assert.Equal("BOB", second.ExecutingObject.ResultTable.Rows[0]["Big"]);
+            Assert.Equal(1, second.ExecutingObject.ResultTable.Rows.Count);
+
+            File.SetLastWriteTime(script, DateTime.Now.AddMinutes(1));
+            TMQLBatch changed = RunKept(d, script);
+            Assert.True(changed.ExecutionFailed);
+            Assert.Contains("was created before last batch modification", Rows(changed.Errors));
+        }
     }
 }
