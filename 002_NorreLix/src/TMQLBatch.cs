@@ -1004,8 +1004,8 @@ namespace NorreLix
         
         #region BatchDataSource
         /// <summary>
-        /// Rebuilds DataSources from the parsed lines. It reads ParsedStatament, so it needs
-        /// CheckBatch to have stored parse results, which happens only when no variables are used.
+        /// Rebuilds DataSources from the parsed lines. It reads ParsedStatament, which CheckBatch
+        /// stores only when no variables are used; otherwise Execute backs up each statement.
         /// </summary>
         public  void LoadDataSources()
         {
@@ -1013,7 +1013,7 @@ namespace NorreLix
             if (NormalizedLines.Count>0)
             {
                 //If LateBidning must parse structure to access component to load datasources
-                if (bLateBinding)
+                if (bLateBinding || bUsingVariables)
                 {
                 }
                 else

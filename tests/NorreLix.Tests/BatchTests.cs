@@ -76,10 +76,10 @@ namespace NorreLix.Tests
         }
 
         // The caller's transaction: list the files, back them up, run, restore when the run failed.
-        // With late binding the batch backs up each statement itself as it runs.
-        static TMQLBatch RunTransaction(string d, string[] script, bool late)
+        // With variables the batch backs up each statement itself as it runs.
+        static TMQLBatch RunTransaction(string d, string[] script)
         {
-            TMQLBatch b = Run(d, script, t => { t.Transactional = true; t.LateBinding = late; t.BackupPath = d + "/backup/"; }, false);
+            TMQLBatch b = Run(d, script, t => { t.Transactional = true; t.BackupPath = d + "/backup/"; }, false);
             b.LoadDataSources();
             b.LoadBackup();
             b.Backup();
@@ -94,14 +94,15 @@ namespace NorreLix.Tests
             string d = DataFolder();
             byte[] before = File.ReadAllBytes(d + "/data.txt");
             File.WriteAllText(d + "/new.tmc", Profile(d + "/new.txt"));
-            foreach (bool late in new[] { false, true })
+            foreach (string first in new[] { "", "INT _n = 3" })
             {
                 TMQLBatch f = RunTransaction(d, new[] {
+                    first,
                     "UPDATE " + d + "/data.tmc SET Amount = \"7\"",
                     "",
                     "INSERT Name, City, Amount INTO " + d + "/new.tmc VALUES('Eve','Rome','50')",
                     "",
-                    "ERROR \"stop\"" }, late);
+                    "ERROR \"stop\"" });
                 Assert.True(f.ExecutionFailed);
                 Assert.Equal("CUSTOM ", f.Errors.Rows[0]["Code"]);
                 Assert.Equal(before, File.ReadAllBytes(d + "/data.txt"));
@@ -109,7 +110,7 @@ namespace NorreLix.Tests
                 Assert.True(File.Exists(d + "/new.tmc"));
             }
 
-            TMQLBatch ok = RunTransaction(d, new[] { "UPDATE " + d + "/data.tmc SET Amount = \"7\"" }, false);
+            TMQLBatch ok = RunTransaction(d, new[] { "UPDATE " + d + "/data.tmc SET Amount = \"7\"" });
             Assert.False(ok.ExecutionFailed, Rows(ok.Errors));
             Assert.Contains("Ann,Paris,7", File.ReadAllText(d + "/data.txt"));
         }
