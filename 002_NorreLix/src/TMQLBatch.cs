@@ -1703,7 +1703,7 @@ namespace NorreLix
                             if (TMQLStatement.CommandParsed.IsExtended) Backup(TMQLStatement, TMQLStatementExt); else Backup(TMQLStatement, (TMQLParser)null);
                         }
                     }
-                    else TMQLStatement = OneCommand.ParsedStatament;
+                    else { TMQLStatement = OneCommand.ParsedStatament; TMQLStatementExt = OneCommand.ParsedStatamentExtended; }
 
                     TMQLExec.DLLFolderPath = strExecPath;
                     TMQLExec.GenerateCode = true;

@@ -271,9 +271,12 @@ namespace NorreLix
                         case 5: //char
                             str = str + "'" + X.Value + "';\r\n";
                             break;
+                        case 6: //boolean
+                            str = str + X.Value.ToLower() + ";\r\n";
+                            break;
                         // These values are written bare, so they must already be valid literals.
                         // Numbers with group separators accepted by the parse check would not be.
-                        default: //(1) =>int, (2) => long, (6) => boolean
+                        default: //(1) =>int, (2) => long
                             str = str + X.Value + ";\r\n";
                             break;
                     }

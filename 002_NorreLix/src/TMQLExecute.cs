@@ -351,7 +351,7 @@ namespace NorreLix
                                 break;
                             }
                             tmeStatistics.LinesScanned++;
-                            if ((TMQLStatement.CommandParsed.FromLine > 0) && (tmeStatistics.LinesScanned < TMQLStatement.CommandParsed.FromLine))
+                            if (((TMQLStatement.CommandParsed.FromLine > 0) && (tmeStatistics.LinesScanned < TMQLStatement.CommandParsed.FromLine)) || ((TMQLStatement.Connection.ColumnNamesInFirstLine) && (tmeStatistics.LinesScanned < 2)))
                             {
                                 TMQLStatement.Connection.ReadNextLineParsed();
                                 continue;
@@ -625,7 +625,7 @@ namespace NorreLix
                         {
                             infl = new FileInfo(TMQLStatement.CommandParsed.From.Trim());
 
-                            tmpfl = infl.DirectoryName + @"\TMTEMP.BAK";
+                            tmpfl = Path.Combine(infl.DirectoryName, "TMTEMP.BAK");
                             if (File.Exists(tmpfl)) File.Delete(tmpfl);
                             // File.Replace needs an existing target, so an empty file is created
                             // first. TMTEMP.BAK in the same folder is the backup, and it is
@@ -2368,7 +2368,7 @@ namespace NorreLix
                         src = INStatement.CommandParsed.WhereClauseC;
 
                         compres = compiler.CompileAssemblyFromSource(cp, src);
-                        if (compres.Errors.Count > 0)
+                        if (compres.Errors.HasErrors)
                         {
 
                             errors = "\n Invalid Where Clause:\n";
@@ -2377,6 +2377,7 @@ namespace NorreLix
                             // the loop.
                             foreach (System.CodeDom.Compiler.CompilerError compError in compres.Errors)
                             {
+                                if (compError.IsWarning) continue;
                                 try
                                 {
                                     ss = new TMStructuredError();
@@ -2462,12 +2463,13 @@ namespace NorreLix
                         src = INStatement.CommandParsed.WhereClauseC;
 
                         compres = compiler.CompileAssemblyFromSource(cp, src);
-                        if (compres.Errors.Count > 0)
+                        if (compres.Errors.HasErrors)
                         {
 
                             errors = "\n Invalid Where Clause:\n";
                             foreach (System.CodeDom.Compiler.CompilerError compError in compres.Errors)
                             {
+                                if (compError.IsWarning) continue;
                                 try
                                 {
                                     ss = new TMStructuredError();
@@ -2535,11 +2537,12 @@ namespace NorreLix
                         strInstring = new object[3];
                         string tmfsrc = INStatement.CommandParsed.WhereClauseC;
                         compres = compiler.CompileAssemblyFromSource(cp, tmfsrc);
-                        if (compres.Errors.Count > 0)
+                        if (compres.Errors.HasErrors)
                         {
                             errors = "\n Invalid Where Clause:\n";
                             foreach (System.CodeDom.Compiler.CompilerError compError in compres.Errors)
                             {
+                                if (compError.IsWarning) continue;
                                 try
                                 {
                                     ss = new TMStructuredError();
@@ -2604,12 +2607,13 @@ namespace NorreLix
                         string src = INStatement.CommandParsed.WhereClauseC;
                         compres = compiler1.CompileAssemblyFromSource(cp1, src);
 
-                        if (compres.Errors.Count > 0)
+                        if (compres.Errors.HasErrors)
                         {
 
                             errors = "\n Invalid Where Clause:\n";
                             foreach (System.CodeDom.Compiler.CompilerError compError in compres.Errors)
                             {
+                                if (compError.IsWarning) continue;
                                 try
                                 {
                                     ss = new TMStructuredError();
@@ -2773,11 +2777,12 @@ namespace NorreLix
                 // to the row number slot.
                 s = INStatement.CommandParsed.FunctionC.Replace("@@RowID", "_RowID");
                 System.CodeDom.Compiler.CompilerResults results = compiler.CompileAssemblyFromSource(parameters, s);
-                if (results.Errors.Count > 0)
+                if (results.Errors.HasErrors)
                 {
                     String errors = " Parameter Function Error:\n";
                     foreach (System.CodeDom.Compiler.CompilerError compError in results.Errors)
                     {
+                        if (compError.IsWarning) continue;
                         errors = errors + compError.ToString() + "\n";
                         INStatement.CommandParsed.AddStructuredError(0, "Execute", "Command", -1, -1, compError.ErrorNumber, compError.ErrorText);
                     }
@@ -2817,11 +2822,12 @@ namespace NorreLix
                 // produce the same parameter names.
                 s = INStatement.CommandParsed.FunctionC.Replace("@@RowID", "_RowID");
                 System.CodeDom.Compiler.CompilerResults results = compiler.CompileAssemblyFromSource(parameters, s);
-                if (results.Errors.Count > 0)
+                if (results.Errors.HasErrors)
                 {
                     string errors = " Parameter Function Error:\n";
                     foreach (System.CodeDom.Compiler.CompilerError compError in results.Errors)
                     {
+                        if (compError.IsWarning) continue;
                         errors = errors + compError.ToString() + "\n";
                         INStatement.CommandParsed.AddStructuredError(0, "Execute", "Command", -1, -1, compError.ErrorNumber, compError.ErrorText);
                     }

@@ -1282,9 +1282,9 @@ namespace NorreLix
                     string TempItem=INName;
                     while (!ItemFound && TempItem.Length > 0)
                     {
-                        if (TempItem.LastIndexOf("\\") > 0)
+                        if (TempItem.LastIndexOf(Path.DirectorySeparatorChar) > 0)
                         {
-                            TempItem=TempItem.Substring(0, TempItem.LastIndexOf("\\"));
+                            TempItem=TempItem.Substring(0, TempItem.LastIndexOf(Path.DirectorySeparatorChar));
                             if (DirectoryAssociations.IsInDirectory(TempItem, TempFileInfo.Extension))
                             {
                                 ItemFound = true;
@@ -2081,8 +2081,8 @@ namespace NorreLix
                             if (Directory.Exists(Command.Into.Trim()))
                             {
                                 FileInfo Source = new FileInfo(Command.From);
-                                if (Command.Into.EndsWith("\\")) Command.Into = Command.Into + Source.Name;
-                                else Command.Into = Command.Into + "\\" + Source.Name;
+                                if (Command.Into.EndsWith(Path.DirectorySeparatorChar.ToString())) Command.Into = Command.Into + Source.Name;
+                                else Command.Into = Command.Into + Path.DirectorySeparatorChar + Source.Name;
                             }
                         }
                         else
@@ -2134,8 +2134,8 @@ namespace NorreLix
                             if (Directory.Exists(Command.Into.Trim()))
                             {
                                 FileInfo Source = new FileInfo(Command.From);
-                                if (Command.Into.EndsWith("\\")) Command.Into = Command.Into + Source.Name;
-                                else Command.Into = Command.Into + "\\" + Source.Name;
+                                if (Command.Into.EndsWith(Path.DirectorySeparatorChar.ToString())) Command.Into = Command.Into + Source.Name;
+                                else Command.Into = Command.Into + Path.DirectorySeparatorChar + Source.Name;
                             }
                         }
                         else
@@ -3756,6 +3756,14 @@ namespace NorreLix
                                 break;
                                 case("DateTime"):
                                 Functions = Functions + "         DateTime Temp=DateTime.Now;\r\n";
+                                CurrentLine++;
+                                break;
+                                case("char"):
+                                Functions = Functions + "         char Temp=' ';\r\n";
+                                CurrentLine++;
+                                break;
+                                case("bool"):
+                                Functions = Functions + "         bool Temp=false;\r\n";
                                 CurrentLine++;
                                 break;
                                 }
