@@ -78,6 +78,17 @@ namespace NorreLix.Tests
             Assert.Equal("3,35,5,20,5,20,35", Select("SELECT Count(*), SumN(Amount) AS S, MinI(Amount) AS A, MaxL(Amount) AS B, Min(Amount) AS C, Max(Amount) AS D, SumL(Amount) AS E FROM " + d + "/data.tmc"));
             TMQLBatch b = Run(false, "SELECT Name FROM " + d + "/data.tmc WHERE Amount == \"20\"");
             Assert.Equal("4,1,0,Bob", string.Join(",", b.Statistics.Rows[0].ItemArray.Skip(2).Take(3)) + "," + Table(b.ExecutingObject.ResultTable, 2));
+
+            // A file without a .tmc takes its template from the association of its folder.
+            File.Copy(d + "/data.txt", d + "/plain.csv");
+            var repo = new TMPEntitiesFlex();
+            repo.Add("T", "TMT", File.ReadAllText(d + "/data.tmc"));
+            var dirs = new TMPEntitiesFlex();
+            dirs.Add(d, ".csv", "", "", "T");
+            var a = new TMQLBatch(repo, dirs, null) { DLLTempPath = Code };
+            Assert.True(a.CheckBatch(new[] { "SELECT Name FROM " + d + "/plain.csv WHERE City == \"Oslo\"" }), Table(a.Errors));
+            a.Execute();
+            Assert.Equal("Bob", Table(a.ExecutingObject.ResultTable, 2));
         }
 
         [Fact]
