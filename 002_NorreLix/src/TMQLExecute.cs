@@ -1015,9 +1015,9 @@ namespace NorreLix
                         continue;
                     }
                     tmeStatistics.LinesScanned++;
-                    // Lines before FromLine are kept as they are. FromLine counts valid scanned
+                    // Lines before FromLine, and a header line, are kept as they are. FromLine counts valid scanned
                     // lines, starting at 1.
-                    if ((TMQLStatement.CommandParsed.FromLine > 0) && (tmeStatistics.LinesScanned < TMQLStatement.CommandParsed.FromLine))
+                    if (((TMQLStatement.CommandParsed.FromLine > 0) && (tmeStatistics.LinesScanned < TMQLStatement.CommandParsed.FromLine)) || ((TMQLStatement.Connection.ColumnNamesInFirstLine) && (tmeStatistics.LinesScanned < 2)))
                     {
                         wr.WriteLine(TMQLStatement.Connection.InputLine);
                         TMQLStatement.Connection.ReadNextLineParsed();
@@ -1735,7 +1735,7 @@ namespace NorreLix
                         continue;
                     }
                     tmeStatistics.LinesScanned++;
-                    if ((TMQLStatement.CommandParsed.FromLine > 0) && (tmeStatistics.LinesScanned < TMQLStatement.CommandParsed.FromLine))
+                    if (((TMQLStatement.CommandParsed.FromLine > 0) && (tmeStatistics.LinesScanned < TMQLStatement.CommandParsed.FromLine)) || ((TMQLStatement.Connection.ColumnNamesInFirstLine) && (tmeStatistics.LinesScanned < 2)))
                     {
                         wr.WriteLine(TMQLStatement.Connection.InputLine);
                         TMQLStatement.Connection.ReadNextLineParsed();
@@ -1852,7 +1852,7 @@ namespace NorreLix
                             break;
                         }
                         tmeStatistics.LinesScanned++;
-                        if ((TMQLStatement.CommandParsed.FromLine > 0) && (tmeStatistics.LinesScanned < TMQLStatement.CommandParsed.FromLine))
+                        if (((TMQLStatement.CommandParsed.FromLine > 0) && (tmeStatistics.LinesScanned < TMQLStatement.CommandParsed.FromLine)) || ((TMQLStatement.Connection.ColumnNamesInFirstLine) && (tmeStatistics.LinesScanned < 2)))
                         {
                             TMQLStatement.Connection.ReadNextLineParsed();
                             continue;

@@ -95,19 +95,20 @@ namespace NorreLix.Tests
         public void UpdateInsertDelete()
         {
             string d = DataFolder();
-            Delimited(d, "rome", "Name,City,Amount\n");
+            Delimited(d, "all", "Name,City,Amount\n");
             Delimited(d, "oslo", "Name,City,Amount\n");
+            // The WHERE clauses without a match on the header line ("City") check that the header is left alone.
             TMQLBatch b = Run(false,
-                "UPDATE " + d + "/data.tmc SET Amount = \"7\" WHERE City == \"Paris\"",
+                "UPDATE " + d + "/data.tmc SET Amount = \"7\" WHERE City != \"Oslo\"",
                 "INSERT Name, City, Amount INTO " + d + "/data.tmc VALUES('Eve','Rome','50')",
-                "INSERT * INTO " + d + "/rome.tmc",
-                "SELECT Name, City, Amount FROM " + d + "/data.tmc WHERE City == \"Rome\"",
+                "INSERT * INTO " + d + "/all.tmc",
+                "SELECT Name, City, Amount FROM " + d + "/data.tmc",
                 "INSERT * INTO " + d + "/oslo.tmc",
                 "SELECT Name, City, Amount FROM " + d + "/data.tmc WHERE City == \"Oslo\"",
-                "DELETE FROM " + d + "/data.tmc WHERE City == \"Oslo\"");
+                "DELETE FROM " + d + "/data.tmc WHERE City != \"Paris\"");
             Assert.False(b.ExecutionFailed, Table(b.Errors));
-            Assert.Equal("Name,City,Amount;Ann,Paris,7;Cid,Paris,7;Eve,Rome,50", Lines(d + "/data.txt"));
-            Assert.Equal("Name,City,Amount;Eve,Rome,50", Lines(d + "/rome.txt"));
+            Assert.Equal("Name,City,Amount;Ann,Paris,7;Cid,Paris,7", Lines(d + "/data.txt"));
+            Assert.Equal("Name,City,Amount;Ann,Paris,7;Bob,Oslo,20;Cid,Paris,7;Eve,Rome,50", Lines(d + "/all.txt"));
             Assert.Equal("Name,City,Amount;Bob,Oslo,20", Lines(d + "/oslo.txt"));
         }
 
