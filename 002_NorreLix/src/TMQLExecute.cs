@@ -353,7 +353,7 @@ namespace NorreLix
                                 break;
                             }
                             tmeStatistics.LinesScanned++;
-                            if ((TMQLStatement.CommandParsed.FromLine > 0) && (tmeStatistics.LinesScanned < TMQLStatement.CommandParsed.FromLine))
+                            if (((TMQLStatement.CommandParsed.FromLine > 0) && (tmeStatistics.LinesScanned < TMQLStatement.CommandParsed.FromLine)) || ((TMQLStatement.Connection.ColumnNamesInFirstLine) && (tmeStatistics.LinesScanned < 2)))
                             {
                                 TMQLStatement.Connection.ReadNextLineParsed();
                                 continue;
@@ -627,7 +627,7 @@ namespace NorreLix
                         {
                             infl = new FileInfo(TMQLStatement.CommandParsed.From.Trim());
 
-                            tmpfl = infl.DirectoryName + @"\TMTEMP.BAK";
+                            tmpfl = Path.Combine(infl.DirectoryName, "TMTEMP.BAK");
                             if (File.Exists(tmpfl)) File.Delete(tmpfl);
                             // File.Replace needs an existing target, so an empty file is created
                             // first. TMTEMP.BAK in the same folder is the backup, and it is
@@ -1017,9 +1017,9 @@ namespace NorreLix
                         continue;
                     }
                     tmeStatistics.LinesScanned++;
-                    // Lines before FromLine are kept as they are. FromLine counts valid scanned
+                    // Lines before FromLine, and a header line, are kept as they are. FromLine counts valid scanned
                     // lines, starting at 1.
-                    if ((TMQLStatement.CommandParsed.FromLine > 0) && (tmeStatistics.LinesScanned < TMQLStatement.CommandParsed.FromLine))
+                    if (((TMQLStatement.CommandParsed.FromLine > 0) && (tmeStatistics.LinesScanned < TMQLStatement.CommandParsed.FromLine)) || ((TMQLStatement.Connection.ColumnNamesInFirstLine) && (tmeStatistics.LinesScanned < 2)))
                     {
                         wr.WriteLine(TMQLStatement.Connection.InputLine);
                         TMQLStatement.Connection.ReadNextLineParsed();
@@ -1737,7 +1737,7 @@ namespace NorreLix
                         continue;
                     }
                     tmeStatistics.LinesScanned++;
-                    if ((TMQLStatement.CommandParsed.FromLine > 0) && (tmeStatistics.LinesScanned < TMQLStatement.CommandParsed.FromLine))
+                    if (((TMQLStatement.CommandParsed.FromLine > 0) && (tmeStatistics.LinesScanned < TMQLStatement.CommandParsed.FromLine)) || ((TMQLStatement.Connection.ColumnNamesInFirstLine) && (tmeStatistics.LinesScanned < 2)))
                     {
                         wr.WriteLine(TMQLStatement.Connection.InputLine);
                         TMQLStatement.Connection.ReadNextLineParsed();
@@ -1854,7 +1854,7 @@ namespace NorreLix
                             break;
                         }
                         tmeStatistics.LinesScanned++;
-                        if ((TMQLStatement.CommandParsed.FromLine > 0) && (tmeStatistics.LinesScanned < TMQLStatement.CommandParsed.FromLine))
+                        if (((TMQLStatement.CommandParsed.FromLine > 0) && (tmeStatistics.LinesScanned < TMQLStatement.CommandParsed.FromLine)) || ((TMQLStatement.Connection.ColumnNamesInFirstLine) && (tmeStatistics.LinesScanned < 2)))
                         {
                             TMQLStatement.Connection.ReadNextLineParsed();
                             continue;
@@ -2370,7 +2370,7 @@ namespace NorreLix
                         src = INStatement.CommandParsed.WhereClauseC;
 
                         compres = compiler.CompileAssemblyFromSource(cp, src);
-                        if (compres.Errors.Count > 0)
+                        if (compres.Errors.HasErrors)
                         {
 
                             errors = "\n Invalid Where Clause:\n";
@@ -2379,6 +2379,7 @@ namespace NorreLix
                             // the loop.
                             foreach (System.CodeDom.Compiler.CompilerError compError in compres.Errors)
                             {
+                                if (compError.IsWarning) continue;
                                 try
                                 {
                                     ss = new TMStructuredError();
@@ -2464,12 +2465,13 @@ namespace NorreLix
                         src = INStatement.CommandParsed.WhereClauseC;
 
                         compres = compiler.CompileAssemblyFromSource(cp, src);
-                        if (compres.Errors.Count > 0)
+                        if (compres.Errors.HasErrors)
                         {
 
                             errors = "\n Invalid Where Clause:\n";
                             foreach (System.CodeDom.Compiler.CompilerError compError in compres.Errors)
                             {
+                                if (compError.IsWarning) continue;
                                 try
                                 {
                                     ss = new TMStructuredError();
@@ -2537,11 +2539,12 @@ namespace NorreLix
                         strInstring = new object[3];
                         string tmfsrc = INStatement.CommandParsed.WhereClauseC;
                         compres = compiler.CompileAssemblyFromSource(cp, tmfsrc);
-                        if (compres.Errors.Count > 0)
+                        if (compres.Errors.HasErrors)
                         {
                             errors = "\n Invalid Where Clause:\n";
                             foreach (System.CodeDom.Compiler.CompilerError compError in compres.Errors)
                             {
+                                if (compError.IsWarning) continue;
                                 try
                                 {
                                     ss = new TMStructuredError();
@@ -2776,11 +2779,12 @@ namespace NorreLix
                 // to the row number slot.
                 s = INStatement.CommandParsed.FunctionC.Replace("@@RowID", "_RowID");
                 System.CodeDom.Compiler.CompilerResults results = compiler.CompileAssemblyFromSource(parameters, s);
-                if (results.Errors.Count > 0)
+                if (results.Errors.HasErrors)
                 {
                     String errors = " Parameter Function Error:\n";
                     foreach (System.CodeDom.Compiler.CompilerError compError in results.Errors)
                     {
+                        if (compError.IsWarning) continue;
                         errors = errors + compError.ToString() + "\n";
                         INStatement.CommandParsed.AddStructuredError(0, "Execute", "Command", -1, -1, compError.ErrorNumber, compError.ErrorText);
                     }

@@ -29,7 +29,7 @@ namespace NorreLix.Tests
         static TMQLBatch Run(string d, string[] script, Action<TMQLBatch> setup = null, bool execute = true)
         {
             var b = new TMQLBatch(null, null, null);
-            b.DLLTempPath = d + "/code/";
+            b.DLLTempPath = StatementTests.Code;
             if (setup != null) setup(b);
             Assert.True(b.CheckBatch(script), Rows(b.Errors));
             if (execute) b.Execute();
@@ -135,7 +135,7 @@ namespace NorreLix.Tests
         static TMQLBatch RunKept(string d, string scriptFile)
         {
             var b = new TMQLBatch(null, null, null);
-            b.DLLTempPath = d + "/code/";
+            b.DLLTempPath = StatementTests.Code;
             b.DLLNameStartsWith = "WS";
             b.LastModified = File.GetLastWriteTime(scriptFile);
             b.WSActiveDLLs = new BatchDLLs { BatchFile = scriptFile };
@@ -147,13 +147,13 @@ namespace NorreLix.Tests
         public void KeptDLLsAreReusedUntilTheScriptChanges()
         {
             string d = DataFolder();
-            string script = d + "/job.tmql", dll = d + "/code/WS1WhereCore.dll";
+            string script = d + "/job.tmql", dll = StatementTests.Code + "WS1WhereCore.dll";
             File.WriteAllText(script, "SELECT Name, Name.ToUpper() AS Big FROM " + d + "/data.tmc WHERE City == \"Oslo\"\n");
             File.SetLastWriteTime(script, DateTime.Now.AddMinutes(-1));
             TMQLBatch first = RunKept(d, script);
             Assert.False(first.ExecutionFailed, Rows(first.Errors));
             Assert.True(first.WSActiveDLLs.Exists(dll));
-            Assert.True(first.WSActiveDLLs.Exists(d + "/code/WS1FnCore.dll"));
+            Assert.True(first.WSActiveDLLs.Exists(StatementTests.Code + "WS1FnCore.dll"));
             DateTime built = File.GetLastWriteTimeUtc(dll);
 
             TMQLBatch second = RunKept(d, script);

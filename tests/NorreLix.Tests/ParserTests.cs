@@ -50,7 +50,7 @@ namespace NorreLix.Tests
                 "TMFILE COPY,OVERWRITE FROM " + d + "/data.txt",
                 "INTO " + d + "/copy.txt" };
             var b = new TMQLBatch(null, null, null);
-            b.DLLTempPath = d + "/code/";
+            b.DLLTempPath = StatementTests.Code;
             Assert.True(b.CheckBatch(script), Errors(b));
             Assert.True(b.IsParseOK);
             string[] commands = { "SELECT", "UPDATE", "INSERT", "INSERT", "DELETE", "TMFILE" };
@@ -70,7 +70,7 @@ namespace NorreLix.Tests
 
             // A variable defers parsing to Execute: the statements are only listed.
             var v = new TMQLBatch(null, null, null);
-            v.DLLTempPath = d + "/code/";
+            v.DLLTempPath = StatementTests.Code;
             Assert.True(v.CheckBatch(new[] { "INT _n = 3", "REPORT \"n=\" + _n.ToString()" }));
             Assert.Equal(2, v.StatementList.Count);
             Assert.Equal("INT _n = 3", v.StatementList[0].CommandLine.Trim());
@@ -81,7 +81,7 @@ namespace NorreLix.Tests
         {
             string d = DataFolder();
             var b = new TMQLBatch(null, null, null);
-            b.DLLTempPath = d + "/code/";
+            b.DLLTempPath = StatementTests.Code;
             Assert.False(b.CheckBatch(new[] {
                 "SELECT Name FROM " + d + "/none.tmc",
                 "DELETE " + d + "/data.tmc WHERE City == \"Oslo\"" }));
@@ -91,7 +91,7 @@ namespace NorreLix.Tests
             Assert.Contains("Error|Parser|2|2|TM0003|FROM is missing", errors);
 
             var u = new TMQLBatch(null, null, null);
-            u.DLLTempPath = d + "/code/";
+            u.DLLTempPath = StatementTests.Code;
             Assert.False(u.CheckBatch(new[] { "SELECT Name FROM " + d + "/data.tmc", "", "FETCH Name FROM " + d + "/data.tmc" }));
             Assert.StartsWith("Error|Parser|3|3|TM00001|Batch Parse - Invalid Command.FETCH", Errors(u));
         }
