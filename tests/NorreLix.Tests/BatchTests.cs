@@ -13,17 +13,8 @@ namespace NorreLix.Tests
             string d = Path.Combine(Path.GetTempPath(), "tmqlb_" + Path.GetRandomFileName());
             Directory.CreateDirectory(d);
             File.WriteAllText(Path.Combine(d, "data.txt"), "Ann,Paris,10\nBob,Oslo,20\n");
-            File.WriteAllText(Path.Combine(d, "data.tmc"), Profile(d + "/data.txt"));
+            File.WriteAllText(Path.Combine(d, "data.tmc"), ParserTests.Profile(d + "/data.txt", false));
             return d;
-        }
-
-        static string Profile(string dataFile)
-        {
-            string fields = "";
-            foreach (string f in new[] { "Name", "City", "Amount" })
-                fields += "<Field name=\"" + f + "\"><Start>0</Start><End>0</End><Length>10</Length><Null>Yes</Null></Field>";
-            return "<?xml version=\"1.0\"?><Source name=\"data\"><Connection>" + dataFile + "</Connection><Type>DELIMITED</Type>"
-                + "<Delimiter>,</Delimiter><NamesInFirstLine>false</NamesInFirstLine><Fields>" + fields + "</Fields></Source>";
         }
 
         static TMQLBatch Run(string d, string[] script, Action<TMQLBatch> setup = null, bool execute = true)
@@ -93,7 +84,7 @@ namespace NorreLix.Tests
         {
             string d = DataFolder();
             byte[] before = File.ReadAllBytes(d + "/data.txt");
-            File.WriteAllText(d + "/new.tmc", Profile(d + "/new.txt"));
+            File.WriteAllText(d + "/new.tmc", ParserTests.Profile(d + "/new.txt", false));
             foreach (string first in new[] { "", "INT _n = 3" })
             {
                 TMQLBatch f = RunTransaction(d, new[] {

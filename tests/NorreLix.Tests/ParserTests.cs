@@ -14,13 +14,14 @@ namespace NorreLix.Tests
             return dir;
         }
 
-        static string Profile(string dataFile)
+        // A delimited profile of Name, City, Amount for dataFile.
+        internal static string Profile(string dataFile, bool namesInFirstLine = true)
         {
             string fields = "";
             foreach (string f in new[] { "Name", "City", "Amount" })
                 fields += "<Field name=\"" + f + "\"><Start>0</Start><End>0</End><Length>10</Length><Null>Yes</Null></Field>";
             return "<?xml version=\"1.0\"?><Source name=\"data\"><Connection>" + dataFile + "</Connection><Type>DELIMITED</Type>"
-                + "<Delimiter>,</Delimiter><NamesInFirstLine>true</NamesInFirstLine><Fields>" + fields + "</Fields></Source>";
+                + "<Delimiter>,</Delimiter><NamesInFirstLine>" + namesInFirstLine.ToString().ToLower() + "</NamesInFirstLine><Fields>" + fields + "</Fields></Source>";
         }
 
         // A folder with data.txt, its data.tmc beside it, and dest.tmc for dest.txt.
