@@ -516,7 +516,7 @@ namespace NorreLix
                 tmtCurrentView.Count = FieldArray.Length;
                 tmtCurrentView.Delimiter = charDelimiter.ToString();
                 tmtCurrentView.Name = strConnectionName;
-                tmtCurrentView.LineLength = intParsedLineLength;
+                tmtCurrentView.LineLength = ExpectedLineLength;
                 tmtCurrentView.Description = txtDescription;
                 tmtCurrentView.charQuote = charQuote;
                 tmtCurrentView.SkipInvalidLine = boolSkipInvalidLine;
@@ -1371,7 +1371,7 @@ namespace NorreLix
         {
             StringBuilder retval = new StringBuilder();
 
-            switch(Type)
+            switch(Type.ToUpper())
             {
                 case "FIX":
                     if (intFieldCount == 1 && !SkipInvalidLine)
@@ -1401,7 +1401,7 @@ namespace NorreLix
                         switch (charQuote)
                         {
                             case ' ':
-                                if (FieldArray[i].Text.IndexOf(Convert.ToString(charDelimiter)) > 0)
+                                if (FieldArray[i].Text.IndexOf(Convert.ToString(charDelimiter)) >= 0)
                                     retval.Append("\"" + FieldArray[i].Text + "\"");
                                 else
                                     retval.Append(FieldArray[i].Text);
@@ -1559,7 +1559,7 @@ namespace NorreLix
                                     switch (charQuote)
                                     {
                                         case ' ':
-                                            if (FieldArray[i].Name.IndexOf(Convert.ToString(charDelimiter)) > 0)
+                                            if (FieldArray[i].Name.IndexOf(Convert.ToString(charDelimiter)) >= 0)
                                                 strBuilder.Append("\"" + FieldArray[i].Name + "\"");
                                             else
                                                 strBuilder.Append(FieldArray[i].Name);

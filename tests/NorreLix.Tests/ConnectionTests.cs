@@ -133,20 +133,20 @@ namespace NorreLix.Tests
             Assert.Equal("12", c.RetriveFieldValueByName("B"));
             c.Close();
 
-            c.Type = "DELIMITED";
+            c.Type = "Delimited";
             c.Delimiter = ",";
             c.ColumnNamesInFirstLine = true;
             c.Open(false, dir + "/out.csv");
             c.SetFieldValueByName("A", "x,y");
-            c.SetFieldValueByName("B", "z");
+            c.SetFieldValueByName("B", ",z");
             c.WriteLineParsed();
             c.Close();
-            Assert.Equal(new[] { "A,B", "\"x,y\",z" }, File.ReadAllLines(dir + "/out.csv"));
+            Assert.Equal(new[] { "A,B", "\"x,y\",\",z\"" }, File.ReadAllLines(dir + "/out.csv"));
             c.Open(true);
             c.ReadNextLineParsed();
             c.ReadNextLineParsed();
             Assert.Equal("x,y", c.RetriveFieldValueByName("A"));
-            Assert.Equal("z", c.RetriveFieldValueByName("B"));
+            Assert.Equal(",z", c.RetriveFieldValueByName("B"));
         }
 
         [Fact]
@@ -220,6 +220,7 @@ namespace NorreLix.Tests
             Assert.Equal("Double", v.Quote);
             Assert.Equal("A,B", v.FieldNames);
             Assert.Equal(2, v.Count);
+            Assert.Equal(2, v.LineLength);
         }
     }
 }
