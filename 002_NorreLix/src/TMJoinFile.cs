@@ -74,7 +74,7 @@ namespace NorreLix
 			bool First = true;
 			using (FileStream fs = new FileStream(TempFile, FileMode.Create))
 			{
-				StreamWriter sw = new StreamWriter(fs, Encoding.Default);
+				StreamWriter sw = TextFile ? new StreamWriter(fs, Encoding.Default) : null;
 				foreach (DataRow Row in dtResultFiles.Rows)
 				{
 					if (!TextFile)
@@ -95,7 +95,7 @@ namespace NorreLix
 					}
 					First = false;
 				}
-				sw.Flush();
+				if (TextFile) sw.Flush();
 			}
 			if (RemoveComponents)
 			{

@@ -496,9 +496,9 @@ namespace NorreLix
                     {
                         // Extended DLL names add "Extended" before the line number, e.g.
                         // "WSExtended12", so they do not clash with the main statement's DLLs.
-                        TMQLStatementExt = new TMQLParser(TemplateRepository, DirectoryAssociations, GlobalAssociations, false, DLLNameStartsWith + "Extended" + BatchLineNo.ToString());
+                        TMQLStatementExt = new TMQLParser(TemplateRepository, DirectoryAssociations, GlobalAssociations, true, DLLNameStartsWith + "Extended" + BatchLineNo.ToString());
                         if (BatchVariables != null) TMQLStatementExt.BatchVariables = BatchVariables;
-                        TMQLStatementExt.ParseQuery(TMQLStatement.CommandParsed.Value, false, false, DLLNameStartsWith + "Extended" + BatchLineNo.ToString());
+                        TMQLStatementExt.ParseQuery(TMQLStatement.CommandParsed.Value, false, true, DLLNameStartsWith + "Extended" + BatchLineNo.ToString());
                     }
                     else
                     {
@@ -1689,6 +1689,7 @@ namespace NorreLix
                     if (bLateBinding || bUsingVariables)
                     {
                         ParseQuery(OneCommand, true, OneCommand.Start, true);
+                        if (!TMQLStatement.CommandParsed.IsExtended) TMQLStatementExt = null;
                         if (!TMQLStatement.IsOK)
                         {
                             AddActivity("Execute Query Parse Failed", DateTime.Now, OneCommand.CommandLine);

@@ -1403,7 +1403,7 @@ namespace NorreLix
                 Command.AddStructuredError(0, "Parser", "Command", Command.FromInd, -1, "TM0001", "File Name Resolve (template in) failed. Invalid number of fiels " + TempString);
                 return false;
             }
-            TempString = (TempValue.Replace(TempString, ""));
+            TempString = (TempValue.Substring(TempString.Length));
             TempString = TempString.Replace("_", "").Trim();
             TMConn = new TMConnection();
             TMConn.Permanent = false;
@@ -2080,7 +2080,7 @@ namespace NorreLix
                             Command.From = Command.From.Substring(0, Command.IntoInd - 6);
                             if (Directory.Exists(Command.Into.Trim()))
                             {
-                                FileInfo Source = new FileInfo(Command.From);
+                                FileInfo Source = new FileInfo(Command.From.Trim());
                                 if (Command.Into.EndsWith(Path.DirectorySeparatorChar.ToString())) Command.Into = Command.Into + Source.Name;
                                 else Command.Into = Command.Into + Path.DirectorySeparatorChar + Source.Name;
                             }
@@ -2133,7 +2133,7 @@ namespace NorreLix
                             Command.From = Command.From.Substring(0, Command.IntoInd - 6);
                             if (Directory.Exists(Command.Into.Trim()))
                             {
-                                FileInfo Source = new FileInfo(Command.From);
+                                FileInfo Source = new FileInfo(Command.From.Trim());
                                 if (Command.Into.EndsWith(Path.DirectorySeparatorChar.ToString())) Command.Into = Command.Into + Source.Name;
                                 else Command.Into = Command.Into + Path.DirectorySeparatorChar + Source.Name;
                             }

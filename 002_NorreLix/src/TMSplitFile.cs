@@ -54,15 +54,15 @@ namespace NorreLix
 			long DataLines = lngLines;
 			if ((FirstLineIsHeaderCopyIt || FirstLineIsHeaderSkipIt) && DataLines > 0) DataLines--;
 			long PerFile = Count;
-			if (CountIsNoFiles) PerFile = (DataLines + Count - 1) / Count;
 			long Parts = 0;
 			if (DataLines > 0) Parts = (DataLines + PerFile - 1) / PerFile;
+			if (CountIsNoFiles) Parts = Math.Min(Count, DataLines);
 			int Digits = Parts.ToString().Length;
 			for (long i = 1; i <= Parts; i++)
 			{
 				DataRow Row = dtResultFiles.NewRow();
 				Row[0] = Path.Combine(ResutDirectory.Trim(), FileName.Trim() + "_" + i.ToString().PadLeft(Digits, '0') + FileExtension);
-				Row[1] = Math.Min(PerFile, DataLines - (i - 1) * PerFile);
+				Row[1] = CountIsNoFiles ? i * DataLines / Parts - (i - 1) * DataLines / Parts : Math.Min(PerFile, DataLines - (i - 1) * PerFile);
 				Row[2] = "";
 				dtResultFiles.Rows.Add(Row);
 			}

@@ -123,11 +123,11 @@ namespace NorreLix.Tests
         }
 
         // One run of the script file with kept DLLs, as a workspace runs it.
-        static TMQLBatch RunKept(string d, string scriptFile)
+        static TMQLBatch RunKept(string d, string scriptFile, bool lateBinding = false, string prefix = "WS")
         {
-            var b = new TMQLBatch(null, null, null);
+            var b = new TMQLBatch(null, null, null) { LateBinding = lateBinding };
             b.DLLTempPath = StatementTests.Code;
-            b.DLLNameStartsWith = "WS";
+            b.DLLNameStartsWith = prefix;
             b.LastModified = File.GetLastWriteTime(scriptFile);
             b.WSActiveDLLs = new BatchDLLs { BatchFile = scriptFile };
             if (b.CheckBatch(File.ReadAllLines(scriptFile))) b.Execute();
@@ -157,6 +157,17 @@ namespace NorreLix.Tests
             TMQLBatch changed = RunKept(d, script);
             Assert.True(changed.ExecutionFailed);
             Assert.Contains("was created before last batch modification", Rows(changed.Errors));
+
+            // With late binding each statement is parsed as it runs: an INSERT ... SELECT's SELECT keeps its DLLs too, and the next
+            // statement, on a file with other fields, runs with its own WHERE, not the SELECT's.
+            File.WriteAllText(d + "/copy.tmc", ParserTests.Profile(d + "/copy.txt", false));
+            File.WriteAllText(d + "/two.txt", "a,1\nb,2\n");
+            File.WriteAllText(script, "INSERT * INTO " + d + "/copy.tmc\nSELECT Name, City, Amount FROM " + d + "/data.tmc WHERE City == \"Oslo\"\n"
+                + "SELECT FIELD0 FROM " + d + "/two.txt(_Template_2_COMMA) WHERE FIELD1 == \"2\"\n");
+            TMQLBatch late = RunKept(d, script, true, "LB");
+            Assert.False(late.ExecutionFailed, Rows(late.Errors));
+            Assert.Equal("Bob,Oslo,20", File.ReadAllText(d + "/copy.txt").Trim('\uFEFF', '\n'));
+            Assert.Equal("b", late.ExecutingObject.ResultTable.Rows[0]["FIELD0"]);
         }
     }
 }

@@ -108,7 +108,8 @@ namespace NorreLix.Tests
             string[,] cases = {
                 { "SELECT Name FROM " + d + "/data.txt WHERE City == \"Paris\"", d + "/data.txt", "Name,City,Amount" },
                 { "SELECT FIELD1 FROM " + d + "/plain.txt(_Template_2_PIPE)", d + "/plain.txt", "FIELD0,FIELD1" },
-                { "SELECT B FROM " + d + "/plain.txt(Pipe2) WHERE B == \"b\"", d + "/plain.txt", "A,B" } };
+                { "SELECT B FROM " + d + "/plain.txt(Pipe2) WHERE B == \"b\"", d + "/plain.txt", "A,B" },
+                { "SELECT FIELD2 FROM " + d + "/plain.txt(_Template_3_FIX'3,6,4')", d + "/plain.txt", "FIELD0,FIELD1,FIELD2" } };
             for (int i = 0; i < cases.GetLength(0); i++)
             {
                 var p = new TMQLParser(repo, null, null);

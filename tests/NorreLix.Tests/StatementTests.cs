@@ -143,23 +143,37 @@ namespace NorreLix.Tests
             Directory.CreateDirectory(d + "/parts");
             File.WriteAllText(d + "/big.txt", "H\n1\n2\n3\n");
             File.WriteAllText(d + "/flat.txt", "abcdefgh");
-            TMQLBatch b = Run(true,
-                "TMFILE CREATE FROM " + d + "/new.txt",
-                "TMFILE COPY,OVERWRITE FROM " + d + "/data.txt INTO " + d + "/sub",
-                "TMFILE MOVE FROM " + d + "/fix.txt INTO " + d + "/sub",
-                "TMFILE RENAME FROM " + d + "/sub/data.txt INTO " + d + "/sub/renamed.txt",
-                "TMFILE DELETE FROM " + d + "/new.txt",
-                "TMFILE SPLIT, LINES(2), HEADER(ADD) FROM " + d + "/big.txt INTO " + d + "/parts",
-                "TMFILE JOIN, HEADER FROM " + d + "/parts/big*.txt INTO " + d + ",joined",
-                "TMFILE INSERTLF, FIXED, 3, LAST(0) FROM " + d + "/flat.txt INTO " + d + "/flat3.txt");
+            File.WriteAllText(d + "/five.txt", "1\n2\n3\n4\n5\n");
+            string cwd = Environment.CurrentDirectory;
+            TMQLBatch b;
+            try
+            {
+                // COPY and MOVE name their files relative to the current folder.
+                Environment.CurrentDirectory = d;
+                b = Run(true,
+                    "TMFILE CREATE FROM " + d + "/new.txt",
+                    "TMFILE COPY,OVERWRITE FROM data.txt INTO sub",
+                    "TMFILE MOVE FROM fix.txt INTO sub",
+                    "TMFILE RENAME FROM " + d + "/sub/data.txt INTO " + d + "/sub/renamed.txt",
+                    "TMFILE DELETE FROM " + d + "/new.txt",
+                    "TMFILE SPLIT, LINES(2), HEADER(ADD) FROM " + d + "/big.txt INTO " + d + "/parts",
+                    "TMFILE SPLIT, FILES(4) FROM " + d + "/five.txt INTO " + d + "/parts",
+                    "TMFILE JOIN, HEADER FROM " + d + "/parts/big*.txt INTO " + d + ",joined",
+                    "TMFILE JOIN FROM " + d + "/parts/big*.txt INTO " + d + ",bytes",
+                    "TMFILE INSERTLF, FIXED, 3, LAST(0) FROM " + d + "/flat.txt INTO " + d + "/flat3.txt");
+            }
+            finally { Environment.CurrentDirectory = cwd; }
             Assert.False(b.ExecutionFailed, Table(b.Errors));
             Assert.False(File.Exists(d + "/new.txt"));
-            Assert.Equal("big.txt data.tmc data.txt flat.txt flat3.txt joined.txt", Names(d, "*"));
+            Assert.Equal("big.txt bytes.txt data.tmc data.txt five.txt flat.txt flat3.txt joined.txt", Names(d, "*"));
             Assert.Equal("fix.tmc fix.txt renamed.tmc renamed.txt", Names(d + "/sub", "*"));
             Assert.Equal("Name,City,Amount;Ann,Paris,10;Bob,Oslo,20;Cid,Paris,5", Lines(d + "/sub/renamed.txt"));
             Assert.Contains("/sub/renamed.txt<", File.ReadAllText(d + "/sub/renamed.tmc"));
             Assert.Equal("H;1;2", Lines(d + "/parts/big_1.txt"));
             Assert.Equal("H;1;2;3", Lines(d + "/joined.txt"));
+            Assert.Equal(File.ReadAllBytes(d + "/parts/big_1.txt").Concat(File.ReadAllBytes(d + "/parts/big_2.txt")), File.ReadAllBytes(d + "/bytes.txt"));
+            Assert.Equal("five_1.txt five_2.txt five_3.txt five_4.txt", Names(d + "/parts", "five*"));
+            Assert.Equal("4;5", Lines(d + "/parts/five_4.txt"));
             Assert.Equal("abc;def;gh", Lines(d + "/flat3.txt"));
         }
 
