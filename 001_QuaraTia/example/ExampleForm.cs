@@ -19,7 +19,7 @@ namespace QuaraTia.Example
         private const int English = 1, French = 2;
 
         // The Service_Detail column behind each grid row: column, English property, French property. The last
-        // column is a bit, so the mapping ends with a quoted value that Save closes.
+        // column is the service id, always set (to itself), so the mapping ends with a quoted value that Save closes.
         private static readonly string[,] Columns =
         {
             { "Description", "Description", "Description" },
@@ -46,7 +46,8 @@ namespace QuaraTia.Example
             { "ARFlatRateEnabled", "ARFlatRateEnabled", "TauxFixeActivéCR" },
             { "ARDtlRateEnabled", "ARDetailedBilling", "FacturationDétailléeCR" },
             { "ARNegRateEnabled", "ARNegotiableRate", "TauxNegotiableCR" },
-            { "ARContingency", "ARContingency", "ContingenceCR" }
+            { "ARContingency", "ARContingency", "ContingenceCR" },
+            { "HDRDisplayID", "DisplayID", "AfficherID" }
         };
 
         private readonly string[] arguments;
@@ -90,9 +91,11 @@ namespace QuaraTia.Example
                 frenchService = new FR_TALLETRAServiceProperties { MSSQLConnectionString = connection, TALLETRAControlEnvironment = new ControlEnvironment { LanguageID = French }, AfficherID = displayID };
                 englishService.Load();
                 EnglishGrid.SelectedObject = englishService;
+                EnglishGrid.Tag = Values(EnglishGrid);
                 englishService.AdjustEditors(EnglishGrid);
                 frenchService.Load();
                 FrenchGrid.SelectedObject = frenchService;
+                FrenchGrid.Tag = Values(FrenchGrid);
                 frenchService.AdjustEditors(FrenchGrid);
             }
             catch (Exception ex)
@@ -125,6 +128,8 @@ namespace QuaraTia.Example
                     frenchService.Load();
                 EnglishGrid.Refresh();
                 FrenchGrid.Refresh();
+                EnglishGrid.Tag = Values(EnglishGrid);
+                FrenchGrid.Tag = Values(FrenchGrid);
             }
             catch (Exception ex)
             {
@@ -133,20 +138,18 @@ namespace QuaraTia.Example
         }
 
         /// <summary>
-        /// The SET part of the update from the grid's values: quotes doubled, "" (and -1, the English class's
-        /// empty TAT schedule) as NULL, the last value's closing quote left for Save.
+        /// The SET part of the update from the grid's values changed since it was loaded: quotes doubled, "" (and
+        /// -1, the English class's empty TAT schedule) as NULL, the last value's closing quote left for Save.
         /// </summary>
         private static string UpdateMapping(PropertyGridControl grid, int nameColumn, int language)
         {
-            Dictionary<string, object> values = new Dictionary<string, object>();
-            foreach (BaseRow category in grid.Rows)
-                foreach (BaseRow row in category.ChildRows)
-                    values[row.Properties.FieldName] = grid.GetCellValue(row, 0);
-
+            Dictionary<string, object> values = Values(grid), loaded = (Dictionary<string, object>)grid.Tag;
             List<string> set = new List<string>();
             for (int i = 0; i < Columns.GetLength(0); i++)
             {
                 object value = values[Columns[i, nameColumn]];
+                if (Equals(value, loaded[Columns[i, nameColumn]]) && i < Columns.GetLength(0) - 1)
+                    continue;
                 string text = value is bool ? ((bool)value ? "1" : "0") : Convert.ToString(value);
                 string sql = text == "" || text == "-1" ? "NULL" : "'" + text.Replace("'", "''") + "'";
                 if (Columns[i, 0] == "Description")
@@ -155,6 +158,15 @@ namespace QuaraTia.Example
             }
             string mapping = string.Join(", ", set);
             return mapping.Substring(0, mapping.Length - 1);
+        }
+
+        private static Dictionary<string, object> Values(PropertyGridControl grid)
+        {
+            Dictionary<string, object> values = new Dictionary<string, object>();
+            foreach (BaseRow category in grid.Rows)
+                foreach (BaseRow row in category.ChildRows)
+                    values[row.Properties.FieldName] = grid.GetCellValue(row, 0);
+            return values;
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using QuaraTia;
 using Xunit;
 
@@ -38,6 +39,7 @@ namespace QuaraTia.Tests
         {
             public string Name;
             public ArrayList Items = new ArrayList();
+            public List<string> Names = new List<string>();
         }
 
         [Fact]
@@ -45,9 +47,11 @@ namespace QuaraTia.Tests
         {
             var s = new Sample { Name = "a" };
             s.Items.Add("x");
+            s.Names.Add("n");
             var copy = (Sample)s.Clone();
             Assert.Equal("a", copy.Name);
             Assert.Equal(new object[] { "x" }, copy.Items.ToArray());
+            Assert.Equal(new[] { "n" }, copy.Names);
             copy.Items.Add("y");
             Assert.Single(s.Items);
         }

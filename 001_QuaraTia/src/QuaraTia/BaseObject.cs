@@ -36,10 +36,10 @@ namespace QuaraTia
 					resultFields[i].SetValue(result,fldInfo.GetValue(this));
 				}
    
-				// A field that is both cloneable and enumerable, such as a string, is then also
-				// walked as a collection below.
+				// A field that is both cloneable and enumerable, such as an ArrayList, is then also
+				// walked as a collection below, unless the copy holds the source's own (a string, a List<T>).
 				cloneType = fldInfo.FieldType.GetInterface("IEnumerable",true);	
-				if (cloneType != null && fldInfo.GetValue(this) != null)
+				if (cloneType != null && fldInfo.GetValue(this) != null && resultFields[i].GetValue(result) != fldInfo.GetValue(this))
 				{
 
 					IEnumerable collObj=(IEnumerable)fldInfo.GetValue(this);

@@ -108,7 +108,8 @@ namespace QuaraTia
                             + " where HDRDisplayID = "
                             + "(select top 1 HDRDIsplayID from "
                             + " TALLETRA_Setup_Service_HDR where Description = @Description"
-                            + " and LanguageID2 = " + TALLETRAControlEnvironment.LanguageID.ToString() + ")";
+                            + " and LanguageID2 = " + TALLETRAControlEnvironment.LanguageID.ToString() + ")"
+                            + " and LanguageID2 = " + TALLETRAControlEnvironment.LanguageID.ToString();
                     }
                     myConnection = new SqlConnection(MSSQLConnectionString);
                     myConnection.Open();

@@ -511,7 +511,7 @@ namespace QuaraTia
                         strTemp = "SELECT " + LoadParam + " FROM " + TableName + " where HDRDisplayID = " + intDisplayID.ToString() + " and LanguageID2 = " + TALLETRAControlEnvironment.LanguageID;
 
                         if (FromDescription)
-                            strTemp = "SELECT top 1 " + LoadParam + " FROM " + TableName + " where HDRDisplayID = (select top 1 HDRDIsplayID from  TALLETRA_Setup_Service_HDR where Description = @Description and LanguageID2 = " + TALLETRAControlEnvironment.LanguageID.ToString() + ")";
+                            strTemp = "SELECT top 1 " + LoadParam + " FROM " + TableName + " where HDRDisplayID = (select top 1 HDRDIsplayID from  TALLETRA_Setup_Service_HDR where Description = @Description and LanguageID2 = " + TALLETRAControlEnvironment.LanguageID.ToString() + ") and LanguageID2 = " + TALLETRAControlEnvironment.LanguageID.ToString();
 
                         MSSQLConn = new SqlConnection(MSSQLConnectionString);
                         MSSQLConn.Open();
