@@ -40,6 +40,7 @@ namespace QuaraTia.Tests
             public string Name;
             public ArrayList Items = new ArrayList();
             public List<string> Names = new List<string>();
+            public Dictionary<string, string> Map = new Dictionary<string, string>();
         }
 
         [Fact]
@@ -48,12 +49,18 @@ namespace QuaraTia.Tests
             var s = new Sample { Name = "a" };
             s.Items.Add("x");
             s.Names.Add("n");
+            s.Map["k"] = "v";
             var copy = (Sample)s.Clone();
             Assert.Equal("a", copy.Name);
             Assert.Equal(new object[] { "x" }, copy.Items.ToArray());
             Assert.Equal(new[] { "n" }, copy.Names);
+            Assert.Equal("v", copy.Map["k"]);
             copy.Items.Add("y");
+            copy.Names.Add("m");
+            copy.Map["j"] = "w";
             Assert.Single(s.Items);
+            Assert.Single(s.Names);
+            Assert.Single(s.Map);
         }
     }
 }

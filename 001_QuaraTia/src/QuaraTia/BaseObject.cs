@@ -24,20 +24,33 @@ namespace QuaraTia
 			foreach(FieldInfo fldInfo in this.GetType().GetFields())
 			{
 				Type cloneType = fldInfo.FieldType.GetInterface("ICloneable",true);	
-				// Cloneable non-null field values are cloned; others, including nulls, are copied
-				// by reference.
+				// Cloneable non-null field values are cloned, other lists and dictionaries copied; others,
+				// including nulls, are copied by reference.
 				if (cloneType != null && fldInfo.GetValue(this) != null)
 				{
 					ICloneable obj=(ICloneable)fldInfo.GetValue(this);
 					resultFields[i].SetValue(result,obj.Clone());
+				}
+				else if ((fldInfo.GetValue(this) is IList || fldInfo.GetValue(this) is IDictionary) && fldInfo.GetValue(this).GetType().GetConstructor(Type.EmptyTypes) != null)
+				{
+					// A list or dictionary that is not cloneable, such as a List<T> or a Dictionary<TKey,TValue>,
+					// is copied into a new one of its type, whose items are then cloned below.
+					object coll=Activator.CreateInstance(fldInfo.GetValue(this).GetType());
+					if (coll is IList)
+						foreach(object obj in (IList)fldInfo.GetValue(this))
+							((IList)coll).Add(obj);
+					else
+						foreach(DictionaryEntry dEntry in (IDictionary)fldInfo.GetValue(this))
+							((IDictionary)coll)[dEntry.Key]=dEntry.Value;
+					resultFields[i].SetValue(result,coll);
 				}
 				else
 				{
 					resultFields[i].SetValue(result,fldInfo.GetValue(this));
 				}
    
-				// A field that is both cloneable and enumerable, such as an ArrayList, is then also
-				// walked as a collection below, unless the copy holds the source's own (a string, a List<T>).
+				// A field that is both cloned or copied and enumerable, such as an ArrayList or a List<T>, is then
+				// also walked as a collection below, unless the copy holds the source's own (a string, a ReadOnlyCollection<T>).
 				cloneType = fldInfo.FieldType.GetInterface("IEnumerable",true);	
 				if (cloneType != null && fldInfo.GetValue(this) != null && resultFields[i].GetValue(result) != fldInfo.GetValue(this))
 				{
@@ -55,8 +68,8 @@ namespace QuaraTia
 						IList resultColl=(IList)resultFields[i].GetValue(result);
 						foreach(object obj in collObj)
 						{
-							cloneType = obj.GetType().GetInterface("ICloneable",true);	
-							// Non-cloneable items are skipped but still advance iCount, keeping
+							cloneType = obj == null ? null : obj.GetType().GetInterface("ICloneable",true);	
+							// Null and non-cloneable items are skipped but still advance iCount, keeping
 							// positions aligned.
 							if (cloneType!= null)
 							{
@@ -72,9 +85,9 @@ namespace QuaraTia
 						iCount=0;
 						// Entries are written by key, adding or replacing them in the copy's
 						// dictionary; non-cloneable values are left as they are there.
-						foreach(DictionaryEntry dEntry in collObj)
+						foreach(DictionaryEntry dEntry in (IDictionary)collObj)
 						{
-							cloneType = dEntry.Value.GetType().GetInterface("ICloneable",true);	
+							cloneType = dEntry.Value == null ? null : dEntry.Value.GetType().GetInterface("ICloneable",true);	
 							if (cloneType!= null)
 							{
 								ICloneable item=(ICloneable)dEntry.Value;
