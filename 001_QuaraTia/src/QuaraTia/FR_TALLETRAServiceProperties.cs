@@ -201,7 +201,7 @@ namespace QuaraTia
                     {
                         DescriptionTextEdit.Mask.BeepOnError = true;
                         DescriptionTextEdit.Mask.EditMask = "n";
-                        DescriptionTextEdit.Mask.MaskType = MaskType.Numeric;
+                        DescriptionTextEdit.Mask.MaskType = MaskType.None;
                         DisplayPropertyGrid.Rows[CatIndex].ChildRows[ChildIndex].Properties.RowEdit = DescriptionTextEdit;
 
                         ValueAssigned = true;

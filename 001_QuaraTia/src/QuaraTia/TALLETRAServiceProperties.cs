@@ -603,7 +603,7 @@ namespace QuaraTia
                     {
                         DescriptionTextEdit.Mask.BeepOnError = true;
                         DescriptionTextEdit.Mask.EditMask = "n";
-                        DescriptionTextEdit.Mask.MaskType = MaskType.Numeric;
+                        DescriptionTextEdit.Mask.MaskType = MaskType.None;
                         DisplayPropertyGrid.Rows[intPos].ChildRows[intRow].Properties.RowEdit = DescriptionTextEdit;
                         blFound = true;
                     }  
