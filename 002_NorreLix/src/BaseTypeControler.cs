@@ -31,9 +31,8 @@ namespace NorreLix
 					{
 						foreach(XmlNode ChildNode in Node)
 						{
-							// A child without a name attribute makes this throw, and the method
-							// then returns the error string.
-							if(ChildNode.Attributes["name"].Value==Name)
+							// A comment or a child without a name attribute is skipped.
+							if(ChildNode.Attributes!=null && ChildNode.Attributes["name"]!=null && ChildNode.Attributes["name"].Value==Name)
 								return ChildNode.InnerText;
 						}
 					}
@@ -64,7 +63,7 @@ namespace NorreLix
 					{
 						foreach(XmlNode ChildNode in Node)
 						{
-							if(ChildNode.Attributes["name"].Value==Name)
+							if(ChildNode.Attributes!=null && ChildNode.Attributes["name"]!=null && ChildNode.Attributes["name"].Value==Name)
 							{
 								ChildNode.InnerText=Value;
 								flag=true;

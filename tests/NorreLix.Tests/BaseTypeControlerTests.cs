@@ -22,6 +22,12 @@ namespace NorreLix.Tests
             Assert.Equal("65,66", c.RetrieveValue(file, "Alpha"));
             Assert.Equal("", c.RetrieveValue(file, "Unknown"));
             Assert.StartsWith("ERROR:", c.RetrieveValue(file + ".none", "Num"));
+
+            // A comment and an entry without a name before the wanted one are passed over.
+            File.WriteAllText(file, "<?xml version=\"1.0\"?><BaseTypes><!-- lists --><Type>1</Type><Type name=\"Num\">48</Type></BaseTypes>");
+            Assert.Equal("48", c.RetrieveValue(file, "Num"));
+            Assert.Equal("", c.SetValue(file, "Num", "49"));
+            Assert.Equal("49", c.RetrieveValue(file, "Num"));
         }
     }
 }
