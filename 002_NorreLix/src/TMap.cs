@@ -145,15 +145,17 @@ namespace NorreLix
 				WFxnTop=WFxdc.ChildNodes[1];
 				this.intINFieldCount=0;
 				this.intOUTFieldCount=0;
+				this.INFields.Clear();
+				this.OUTFields.Clear();
 				foreach (XmlNode xnSection in WFxnTop.ChildNodes)
 				{
 					
 					if (xnSection.Name.ToUpper()=="MAP")
-						this.strMap=xnSection.InnerXml;
+						this.strMap=xnSection.InnerText;
 					if (xnSection.Name.ToUpper()=="TYPE")
 						this.strType=xnSection.InnerXml.ToUpper();
 					if (xnSection.Name.ToUpper()=="DLL")
-						this.strDLLName=xnSection.InnerXml;
+						this.strDLLName=xnSection.InnerText;
 					
 					if (xnSection.Name.ToUpper()=="INFIELDS")
 						foreach( XmlNode WFxnSub in xnSection.ChildNodes)
@@ -193,14 +195,14 @@ namespace NorreLix
 									switch(WFxnSub2.Name.ToUpper())
 									{
 										case "MAPFIELD":
-										INFieldArray[n].MapField=WFxnSub2.InnerXml;
+										INFieldArray[n].MapField=WFxnSub2.InnerText;
 										break;
 										case "LINKFIELD":
-										INFieldArray[n].LinkField=WFxnSub2.InnerXml;
+										INFieldArray[n].LinkField=WFxnSub2.InnerText;
 										break;
 										case "DEFAULT":
 										INFieldArray[n].DefaultFlag=true;
-										if (WFxnSub2.InnerText.Length>0) INFieldArray[n].Default=WFxnSub2.InnerXml;
+										if (WFxnSub2.InnerText.Length>0) INFieldArray[n].Default=WFxnSub2.InnerText;
 										break;
 										case "LINKISOUTFIELD":
 										INFieldArray[n].LinkIsOutField=Convert.ToBoolean(WFxnSub2.InnerXml);
@@ -230,14 +232,14 @@ namespace NorreLix
 									switch(WFxnSub2.Name.ToUpper())
 									{
 										case "MAPFIELD":
-										OUTFieldArray[n].MapField=WFxnSub2.InnerXml;
+										OUTFieldArray[n].MapField=WFxnSub2.InnerText;
 										break;
 										case "LINKFIELD":
-										OUTFieldArray[n].LinkField=WFxnSub2.InnerXml;
+										OUTFieldArray[n].LinkField=WFxnSub2.InnerText;
 										break;
 										case "DEFAULT":
 										OUTFieldArray[n].DefaultFlag=true;
-										if (WFxnSub2.InnerText.Length>0) OUTFieldArray[n].Default=WFxnSub2.InnerXml;
+										if (WFxnSub2.InnerText.Length>0) OUTFieldArray[n].Default=WFxnSub2.InnerText;
 										break;
 										case "LINKISOUTFIELD":
 										OUTFieldArray[n].LinkIsOutField=Convert.ToBoolean(WFxnSub2.InnerXml);
@@ -263,19 +265,20 @@ namespace NorreLix
 		
 		public void SaveMap(string SourceName)
 		{
+			StreamWriter WFsw = null;
 			try
 			{
 				this.strConnectionString=SourceName;
-				StreamWriter WFsw = new StreamWriter(SourceName,false,System.Text.Encoding.Default);
+				WFsw = new StreamWriter(SourceName,false,System.Text.Encoding.UTF8);
 				WFsw.WriteLine("<?xml version=\"1.0\" encoding=\"utf-8\" ?>");
-				WFsw.WriteLine("<Source name=\"" + this.strConnectionString.Trim() + "\">");
+				WFsw.WriteLine("<Source name=\"" + System.Security.SecurityElement.Escape(this.strConnectionString.Trim()) + "\">");
 				
-				WFsw.WriteLine("  <Map>" + this.strMap.Trim() + "</Map>");
+				WFsw.WriteLine("  <Map>" + System.Security.SecurityElement.Escape(this.strMap.Trim()) + "</Map>");
 				
 				if (this.strType.Trim()=="") this.strType="APPLY";
 				WFsw.WriteLine("  <Type>" + this.strType.Trim() + "</Type>");
 				
-				if (this.strDLLName.Trim()!="") WFsw.WriteLine("  <DLL>" + this.strDLLName.Trim() + "</DLL>");
+				if (this.strDLLName.Trim()!="") WFsw.WriteLine("  <DLL>" + System.Security.SecurityElement.Escape(this.strDLLName.Trim()) + "</DLL>");
 				
 				if (this.INFieldArray.Length>0)
 				{	
@@ -284,11 +287,11 @@ namespace NorreLix
 					foreach (TMapField WFtrf in this.INFieldArray)
 					{
 						if (WFtrf.Name.Trim()=="") WFtrf.Name=WFtrf.MapField;
-						WFsw.WriteLine("      <Field name =\"" + WFtrf.Name + "\">");
-						WFsw.WriteLine("        <MapField>" + WFtrf.MapField + "</MapField>");
-						WFsw.WriteLine("        <LinkField>" + WFtrf.LinkField + "</LinkField>");
+						WFsw.WriteLine("      <Field name =\"" + System.Security.SecurityElement.Escape(WFtrf.Name) + "\">");
+						WFsw.WriteLine("        <MapField>" + System.Security.SecurityElement.Escape(WFtrf.MapField) + "</MapField>");
+						WFsw.WriteLine("        <LinkField>" + System.Security.SecurityElement.Escape(WFtrf.LinkField) + "</LinkField>");
 						if (WFtrf.LinkIsOutField) WFsw.WriteLine("        <LinkIsOutField>" + WFtrf.LinkIsOutField.ToString() + "</LinkIsOutField>");
-						if (WFtrf.DefaultFlag) WFsw.WriteLine("        <Default>" + WFtrf.Default + "</Default>");
+						if (WFtrf.DefaultFlag) WFsw.WriteLine("        <Default>" + System.Security.SecurityElement.Escape(WFtrf.Default) + "</Default>");
 						WFsw.WriteLine("      </Field>");
 					}
 					WFsw.WriteLine("    </INFields>");
@@ -301,11 +304,11 @@ namespace NorreLix
 					foreach (TMapField WFtrf in this.OUTFieldArray)
 					{
 						if (WFtrf.Name.Trim()=="") WFtrf.Name=WFtrf.MapField;
-						WFsw.WriteLine("      <Field name =\"" + WFtrf.Name + "\">");
-						WFsw.WriteLine("        <MapField>" + WFtrf.MapField + "</MapField>");
-						WFsw.WriteLine("        <LinkField>" + WFtrf.LinkField + "</LinkField>");
+						WFsw.WriteLine("      <Field name =\"" + System.Security.SecurityElement.Escape(WFtrf.Name) + "\">");
+						WFsw.WriteLine("        <MapField>" + System.Security.SecurityElement.Escape(WFtrf.MapField) + "</MapField>");
+						WFsw.WriteLine("        <LinkField>" + System.Security.SecurityElement.Escape(WFtrf.LinkField) + "</LinkField>");
 						if (WFtrf.LinkIsOutField) WFsw.WriteLine("        <LinkIsOutField>" + WFtrf.LinkIsOutField.ToString() + "</LinkIsOutField>");
-						if (WFtrf.DefaultFlag) WFsw.WriteLine("        <Default>" + WFtrf.Default + "</Default>");
+						if (WFtrf.DefaultFlag) WFsw.WriteLine("        <Default>" + System.Security.SecurityElement.Escape(WFtrf.Default) + "</Default>");
 						WFsw.WriteLine("      </Field>");
 					}
 					WFsw.WriteLine("    </OUTFields>");
@@ -319,6 +322,7 @@ namespace NorreLix
 			}
 			catch (Exception eOut)
 			{
+				if (WFsw != null) WFsw.Close();
 				ApplicationException ee = new ApplicationException("Save Map:" + eOut.Message);
 				ee.Source = "System";
 				throw(ee);	
