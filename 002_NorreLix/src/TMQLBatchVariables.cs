@@ -246,8 +246,8 @@ namespace NorreLix
         
 	/// <summary>
 	/// Builds one declaration per variable as source text, e.g. "decimal d = Decimal.Parse(\"1.5\",
-	/// NumberStyles.Number, CultureInfo.CurrentCulture);". Values are inserted as they are, without
-	/// escaping.
+	/// NumberStyles.Number, CultureInfo.CurrentCulture);". Strings and chars are escaped, bools
+	/// lower-cased, and ints and longs written in their invariant form, so each value is a valid literal.
 	/// </summary>
 	public string VariableDefinitions()
         {
@@ -260,7 +260,7 @@ namespace NorreLix
                     switch (X.TypeIndex)
                     {
                         case 0: //string
-                            str = str + "\"" + X.Value + "\";\r\n";
+                            str = str + "@\"" + X.Value.Replace("\"", "\"\"") + "\";\r\n";
                             break;
                         case 3:
                             str = str + "Decimal.Parse(\"" + X.Value + "\", NumberStyles.Number, CultureInfo.CurrentCulture);\r\n";
@@ -269,15 +269,15 @@ namespace NorreLix
                             str = str + "Convert.ToDateTime(\"" + X.Value + "\");\r\n";
                             break;
                         case 5: //char
-                            str = str + "'" + X.Value + "';\r\n";
+                            str = str + "'" + X.Value.Replace("\\", "\\\\").Replace("'", "\\'") + "';\r\n";
                             break;
                         case 6: //boolean
                             str = str + X.Value.ToLower() + ";\r\n";
                             break;
-                        // These values are written bare, so they must already be valid literals.
-                        // Numbers with group separators accepted by the parse check would not be.
+                        // The value passed the parse check, so it is parsed again the same way and
+                        // written without group separators or decimals.
                         default: //(1) =>int, (2) => long
-                            str = str + X.Value + ";\r\n";
+                            str = str + long.Parse(X.Value, NumberStyles.Number, CultureInfo.CurrentCulture).ToString(CultureInfo.InvariantCulture) + ";\r\n";
                             break;
                     }
                 }

@@ -181,6 +181,7 @@ namespace NorreLix.Tests
         public void VariablesReportAndError()
         {
             string d = DataFolder();
+            Delimited(d, "q", "Name,City,Amount\nO\"Neil,Cork,1\n");
             TMQLBatch b = Run(false,
                 "STRING _s = \"Paris\"",
                 "INT _n = 3",
@@ -189,16 +190,21 @@ namespace NorreLix.Tests
                 "DATETIME _dt = \"2024-01-02\"",
                 "CHAR _c = \"x\"",
                 "BOOL _p = \"false\"",
+                "STRING _f = \"C:\\new\\tmp\"",
+                "STRING _q = Name FROM " + d + "/q.tmc",
+                "INT _g = \"1,000\"",
+                "CHAR _b = \"\\\"",
                 "STRING _w = Name FROM " + d + "/data.tmc WHERE Amount == \"20\"",
                 "_n = _n + 1",
                 "_p = _n > 3",
                 "DELETE FROM " + d + "/data.tmc WHERE City == _s && _p && _c == 'x' && Convert.ToInt64(Amount) < _l",
                 "REPORT \"n=\" + _n.ToString() + \" t=\" + _t.ToString() + \" w=\" + _w + \" y=\" + _dt.Year.ToString()",
+                "REPORT _f + \" \" + _q + \" \" + _g.ToString() + \" \" + _b.ToString()",
                 "ERROR \"stop \" + _w WHERE _t > 30",
                 "REPORT \"never\"");
             Assert.True(b.ExecutionFailed);
-            Assert.True(Table(b.Errors) == "Error,Execute,13,13,CUSTOM ,stop Bob", Table(b.Errors));
-            Assert.Equal("n=4 t=35 w=Bob y=2024", Table(b.ReportLines));
+            Assert.True(Table(b.Errors) == "Error,Execute,18,18,CUSTOM ,stop Bob", Table(b.Errors));
+            Assert.Equal("n=4 t=35 w=Bob y=2024;C:\\new\\tmp O\"Neil 1000 \\", Table(b.ReportLines));
             Assert.Equal("Name,City,Amount;Bob,Oslo,20", Lines(d + "/data.txt"));
         }
     }
