@@ -196,7 +196,7 @@ namespace NorreLix
 
 		public string IntegrityCheck(string INBatch)
 		{
-		this.strBatchName=INBatch;
+		this.BatchFile=INBatch;
 		if (File.Exists(INBatch)==false) return("Batch " + INBatch + " does not exist");
 		FileInfo fif= new FileInfo(INBatch);
 		if (this.LoadedDDLs.Count>0)

@@ -40,6 +40,9 @@ namespace NorreLix
                         newColumn[i].ColumnName = o.INFieldName;
                     else
                         newColumn[i].ColumnName = "FIELD" + i.ToString();
+                    // A name already taken (a field output twice, or a FIELDn name) is left to the
+                    // table to make unique; the values are compared by position.
+                    if (dtDeDupTable.Columns.Contains(newColumn[i].ColumnName)) newColumn[i].ColumnName = "";
                     dtDeDupTable.Columns.Add(newColumn[i]);
                     i++;
                 }

@@ -55,6 +55,9 @@ namespace NorreLix
                         newColumn[i].ColumnName = o.INFieldName;
                     else
                         newColumn[i].ColumnName = "FIELD" + i.ToString();
+                    // A name already taken (a field split on twice, or a FIELDn name) is left to the
+                    // table to make unique; the values are read by position.
+                    if (dtHSplitTable.Columns.Contains(newColumn[i].ColumnName)) newColumn[i].ColumnName = "";
                     dtHSplitTable.Columns.Add(newColumn[i]);
                     i++;
                 }
@@ -94,11 +97,12 @@ namespace NorreLix
 
                 // Output order follows creation order, and Counters shares that index with
                 // SingleValues and the table rows.
+                // The rows are built afresh on every read, so reading the property twice lists
+                // each file once.
+                dtFileComponents.Rows.Clear();
                 if (NoFields == 1)
                 {   while (i < SingleValues.Count)
                     {                        
-                        // Rows are appended on every read of this property, so reading it twice
-                        // lists each file twice.
                         myRow = dtFileComponents.NewRow();
                         myRow[0] = FileNameStartsWith + SingleValues[i] + FileExtension;
                         myRow[1] = Counters[i].ToString();
@@ -202,15 +206,15 @@ namespace NorreLix
                     SingleValues.Add(INRow[0]);
 
                     
-                    // A new file gets the header first and starts its count at 1, otherwise at 0;
-                    // the caller's current line then adds one.
+                    // A new file gets the header first and starts its count at 2, otherwise at 1:
+                    // the header and the caller's current line, which the caller writes next.
                     if (blContainsHeader)
                     {
                         newStreamWriter.WriteLine(strHeader);
-                        Counters.Add(1);
+                        Counters.Add(2);
                     }
                     else
-                        Counters.Add(0);
+                        Counters.Add(1);
 
                     return newStreamWriter;
                 }
@@ -260,23 +264,24 @@ namespace NorreLix
                         FileLine += Plus;
                     FileLine += INRow[j];
                 }
-                // The key row, writer and counter are appended together so their indexes stay
-                // aligned.
-                dtHSplitTable.Rows.Add(newRow);
-                dtHSplitTable.AcceptChanges();
                 FileLine += FileExtension; 
                 newStreamWriter = new StreamWriter(FileLine, false, INEncoding);
+                // The key row, writer and counter are appended together once the file is open, so
+                // their indexes stay aligned.
+                dtHSplitTable.Rows.Add(newRow);
+                dtHSplitTable.AcceptChanges();
                 HSplitStreamWriter.Add(newStreamWriter);
 
                 
 
+                // The count includes the header and the current line, as for a single field.
                 if (blContainsHeader)
                 {
                     newStreamWriter.WriteLine(strHeader);
-                    Counters.Add(1);
+                    Counters.Add(2);
                 }
                 else
-                    Counters.Add(0);
+                    Counters.Add(1);
 
                 return newStreamWriter;
             }

@@ -552,7 +552,7 @@ namespace NorreLix
                     infl = new FileInfo(TMQLStatement.CommandParsed.From.Trim());
                     // The profile shares the data file's base name. Example: "C:\d\data.txt" gives
                     // "C:\d\data.tmc".
-                    inTMC = TMQLStatement.CommandParsed.From.Trim().Replace(infl.Extension, "") + ".tmc";
+                    inTMC = Path.ChangeExtension(TMQLStatement.CommandParsed.From.Trim(), ".tmc");
                 }
                 else TMFileIsSplitJoin = true;
                 string outTMC = "";
@@ -581,7 +581,7 @@ namespace NorreLix
                             outtmic.ConnectionString = TMQLStatement.CommandParsed.Into.Trim();
 
                             outfl = new FileInfo(TMQLStatement.CommandParsed.Into.Trim());
-                            outTMC = TMQLStatement.CommandParsed.Into.Trim().Replace(outfl.Extension, "") + ".tmc";
+                            outTMC = Path.ChangeExtension(TMQLStatement.CommandParsed.Into.Trim(), ".tmc");
                             outtmic.Name = outTMC;
 
                             outtmic.SaveProfile();
@@ -606,7 +606,7 @@ namespace NorreLix
                             outtmic.ConnectionString = TMQLStatement.CommandParsed.Into.Trim();
 
                             outfl = new FileInfo(TMQLStatement.CommandParsed.Into.Trim());
-                            outTMC = TMQLStatement.CommandParsed.Into.Trim().Replace(outfl.Extension, "") + ".tmc";
+                            outTMC = Path.ChangeExtension(TMQLStatement.CommandParsed.Into.Trim(), ".tmc");
                             outtmic.Name = outTMC;
 
                             outtmic.SaveProfile();
@@ -646,7 +646,7 @@ namespace NorreLix
                                 outtmic.ConnectionString = TMQLStatement.CommandParsed.Into.Trim();
 
                                 outfl = new FileInfo(TMQLStatement.CommandParsed.Into.Trim());
-                                outTMC = TMQLStatement.CommandParsed.Into.Trim().Replace(outfl.Extension, "") + ".tmc";
+                                outTMC = Path.ChangeExtension(TMQLStatement.CommandParsed.Into.Trim(), ".tmc");
                                 outtmic.Name = outTMC;
 
                                 outtmic.SaveProfile();
@@ -775,7 +775,7 @@ namespace NorreLix
                                 // prefix in the source file's folder.
                                 if (Directory.Exists(vIntos[0]))
                                 {
-                                    TMQLStatement.CommandParsed.TMFSplit.FileName = infl.Name.Replace(infl.Extension, "");
+                                    TMQLStatement.CommandParsed.TMFSplit.FileName = Path.GetFileNameWithoutExtension(infl.Name);
                                     TMQLStatement.CommandParsed.TMFSplit.ResutDirectory = vIntos[0];
                                 }
                                 else
@@ -811,7 +811,7 @@ namespace NorreLix
                         }
                         else
                         {
-                            TMQLStatement.CommandParsed.TMFSplit.FileName = infl.Name.Replace(infl.Extension, "");
+                            TMQLStatement.CommandParsed.TMFSplit.FileName = Path.GetFileNameWithoutExtension(infl.Name);
                             TMQLStatement.CommandParsed.TMFSplit.ResutDirectory = infl.DirectoryName;
                         }
                         TMQLStatement.CommandParsed.TMFSplit.CountLines();
@@ -865,7 +865,7 @@ namespace NorreLix
                                 }
                                 if (Directory.Exists(vIntos[0]))
                                 {
-                                    if (infl != null) TMQLStatement.CommandParsed.TMFJoin.StartsWith = infl.Name.Replace(infl.Extension, "");
+                                    if (infl != null) TMQLStatement.CommandParsed.TMFJoin.StartsWith = Path.GetFileNameWithoutExtension(infl.Name);
                                     TMQLStatement.CommandParsed.TMFJoin.ResutDirectory = vIntos[0];
                                 }
                                 else
@@ -900,7 +900,7 @@ namespace NorreLix
                         {
                             if (infl != null)
                             {
-                                TMQLStatement.CommandParsed.TMFJoin.StartsWith = infl.Name.Replace(infl.Extension, "");
+                                TMQLStatement.CommandParsed.TMFJoin.StartsWith = Path.GetFileNameWithoutExtension(infl.Name);
                                 TMQLStatement.CommandParsed.TMFJoin.ResutDirectory = infl.DirectoryName;
                             }
                         }
@@ -979,7 +979,7 @@ namespace NorreLix
         // TMDELETE command is processed using temporary file. - Read - Write.
         private void ExecuteDelete()
         {
-            StreamWriter wr;
+            StreamWriter wr = null;
             try
             {
                 // A missing file is treated as nothing to delete, and no error is raised.
@@ -1059,6 +1059,10 @@ namespace NorreLix
             }
             catch (Exception e)
             {
+                // The writer and the file are closed on failure, so the temporary file is not
+                // left locked.
+                if (wr != null) wr.Close();
+                TMQLStatement.Connection.Close();
                 ApplicationException we = new System.ApplicationException("-DELETE:" + e.Message);
                 we.Source = "TMSQLExecute";
                 throw we;
@@ -1069,7 +1073,7 @@ namespace NorreLix
         // A delimited profile is saved for the result file.
         private void ExecuteTMVJoin()
         {
-            StreamWriter wr;
+            StreamWriter wr = null;
             String transfileName;
 
             int iline;
@@ -1392,7 +1396,7 @@ namespace NorreLix
                         TMField fa;
                         if (TMQLStatement.CommandParsed.Into == null) filexinfo = new FileInfo(TMQLStatement.CommandParsed.From);
                         else filexinfo = new FileInfo(TMQLStatement.CommandParsed.Into);
-                        strc = filexinfo.FullName.Replace(filexinfo.Extension, "") + ".tmc";
+                        strc = Path.ChangeExtension(filexinfo.FullName, ".tmc");
                         tmconn = new TMConnection();
                         tmconn.Type = "DELIMITED";
                         tmconn.Delimiter = TMQLStatement.TMVJoinDelimiter.ToString();
@@ -1419,6 +1423,9 @@ namespace NorreLix
             catch (Exception e)
             {
                 tmeStatistics.EndTime = System.DateTime.Now;
+                // The writer and the source file are closed on failure so neither is left open.
+                if (wr != null) wr.Close();
+                TMQLStatement.Connection.Close();
                 ApplicationException we = new System.ApplicationException("-TMVJOIN:" + e.Message);
                 we.Source = "TMSQLExecute";
                 throw we;
@@ -1612,10 +1619,10 @@ namespace NorreLix
                         {
                             if (intPartialReadOffset > 0)
                             {
-                                // Offset mode keeps matches whose number is from Offset to
-                                // Offset+Count, both ends included. Example: offset 10, count 5
-                                // keeps matches 10 to 15, six rows.
-                                if ((intPartialReadOffset <= tmeStatistics.LinesProcessed) && (((intPartialReadCount + intPartialReadOffset) >= tmeStatistics.LinesProcessed)))
+                                // Offset mode skips Offset matches and keeps the next Count, as
+                                // without an offset. Example: offset 10, count 5 keeps matches 11
+                                // to 15, five rows.
+                                if ((intPartialReadOffset < tmeStatistics.LinesProcessed) && (((intPartialReadCount + intPartialReadOffset) >= tmeStatistics.LinesProcessed)))
                                 {
                                     myRow = dtResultTable.NewRow();
                                     i = 0;
@@ -1669,8 +1676,11 @@ namespace NorreLix
                     i = 0;
                     for (; i < values.Count; i++) 
                         myRow[i] = values[i];
-                    // The single aggregate row always gets @@RowID 1. If nothing matched, values
-                    // is empty and only the two ID columns are set.
+                    // If nothing matched, values is empty: the aggregates give their value over no
+                    // records (a count 0) and the other outputs stay empty.
+                    for (; i < TMQLStatement.Output.Count; i++)
+                        if (TMQLStatement.Output.Item(i).IsAggregate) myRow[i] = TMQLStatement.Output.Item(i).Aggregate.Text;
+                    // The single aggregate row always gets @@RowID 1.
                     myRow[i] = 1;
                     i++;
                     myRow[i] = dtResultTable.Rows.Count + 1;
@@ -1702,7 +1712,7 @@ namespace NorreLix
         {
             StringBuilder text;
             string outF;
-            StreamWriter wr;
+            StreamWriter wr = null;
             FileInfo fli, flo;
             try
             {
@@ -1781,6 +1791,10 @@ namespace NorreLix
             }
             catch (Exception e)
             {
+                // The writer and the file are closed on failure, so the temporary file is not
+                // left locked.
+                if (wr != null) wr.Close();
+                TMQLStatement.Connection.Close();
                 ApplicationException we = new System.ApplicationException("-UPDATE:" + e.Message);
                 we.Source = "TMSQLExecute";
                 throw we;
@@ -2108,6 +2122,7 @@ namespace NorreLix
             catch (Exception e)
             {
                 if (wr != null) wr.Dispose();
+                TMQLStatement.Connection.Close();
                 we = new System.ApplicationException("-TMDEDUP:" + e.Message);
                 we.Source = "TMSQLExecute";
                 throw we;
@@ -2920,13 +2935,14 @@ namespace NorreLix
         private String TemporaryFileName(string OriginalFileName)
         {
             String TmpName = "";
-            if (OriginalFileName.IndexOf(".") > 0)
+            if (Path.GetExtension(OriginalFileName).Length > 0)
             {
-                // The name is cut at the first dot. Examples: "data.txt" becomes "data.bak",
-                // "data.bak" becomes "data.ba1", and "data" becomes "data.bak". Two source files
-                // that share everything before the first dot map to the same temporary file.
-                if (!OriginalFileName.ToUpper().EndsWith("BAK")) TmpName = OriginalFileName.Substring(0, OriginalFileName.IndexOf(".")) + ".bak";
-                else TmpName = OriginalFileName.Substring(0, OriginalFileName.IndexOf(".")) + ".ba1";
+                // Only the file's extension is replaced, so a dot in a folder name is kept.
+                // Examples: "data.txt" becomes "data.bak", "data.bak" becomes "data.ba1", and
+                // "data" becomes "data.bak". Two source files that differ only in their extension
+                // map to the same temporary file.
+                if (!OriginalFileName.ToUpper().EndsWith("BAK")) TmpName = Path.ChangeExtension(OriginalFileName, ".bak");
+                else TmpName = Path.ChangeExtension(OriginalFileName, ".ba1");
             }
             else TmpName = OriginalFileName + ".bak";
             return TmpName;

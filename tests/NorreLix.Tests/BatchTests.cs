@@ -168,6 +168,10 @@ namespace NorreLix.Tests
             Assert.False(late.ExecutionFailed, Rows(late.Errors));
             Assert.Equal("Bob,Oslo,20", File.ReadAllText(d + "/copy.txt").Trim('\uFEFF', '\n'));
             Assert.Equal("b", late.ExecutingObject.ResultTable.Rows[0]["FIELD0"]);
+            // Run again, the INSERT's SELECT finds its WHERE DLL already built.
+            TMQLBatch again = RunKept(d, script, true, "LB");
+            Assert.False(again.ExecutionFailed, Rows(again.Errors));
+            Assert.Equal("Bob,Oslo,20\nBob,Oslo,20", File.ReadAllText(d + "/copy.txt").Trim('\uFEFF', '\n'));
         }
     }
 }

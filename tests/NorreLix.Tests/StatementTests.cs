@@ -76,6 +76,7 @@ namespace NorreLix.Tests
             Assert.Equal("A01,10;B02,20", Select("SELECT * FROM " + d + "/fix.txt"));
             Assert.Equal("BOB,k,3", Select("SELECT TOP(1) OFFSET(3) Name.ToUpper() AS Big, \"k\", @@RowID AS R FROM " + d + "/data.tmc"));
             Assert.Equal("3,35,5,20,5,20,35", Select("SELECT Count(*), SumN(Amount) AS S, MinI(Amount) AS A, MaxL(Amount) AS B, Min(Amount) AS C, Max(Amount) AS D, SumL(Amount) AS E FROM " + d + "/data.tmc"));
+            Assert.Equal("0,0,", Select("SELECT Count(*), SumN(Amount) AS S, MinI(Amount) AS A FROM " + d + "/data.tmc WHERE City == \"Rome\""));
             TMQLBatch b = Run(false, "SELECT Name FROM " + d + "/data.tmc WHERE Amount == \"20\"");
             Assert.Equal("4,1,0,Bob", string.Join(",", b.Statistics.Rows[0].ItemArray.Skip(2).Take(3)) + "," + Table(b.ExecutingObject.ResultTable, 2));
 
@@ -97,6 +98,9 @@ namespace NorreLix.Tests
             string d = DataFolder();
             Delimited(d, "all", "Name,City,Amount\n");
             Delimited(d, "oslo", "Name,City,Amount\n");
+            // The data folder's name holds a dot; a file beside the folder, named like it, is left alone.
+            string beside = Path.ChangeExtension(d, ".bak");
+            File.WriteAllText(beside, "keep");
             // The WHERE clauses without a match on the header line ("City") check that the header is left alone.
             TMQLBatch b = Run(false,
                 "UPDATE " + d + "/data.tmc SET Amount = \"7\" WHERE City != \"Oslo\"",
@@ -110,6 +114,7 @@ namespace NorreLix.Tests
             Assert.Equal("Name,City,Amount;Ann,Paris,7;Cid,Paris,7", Lines(d + "/data.txt"));
             Assert.Equal("Name,City,Amount;Ann,Paris,7;Bob,Oslo,20;Cid,Paris,7;Eve,Rome,50", Lines(d + "/all.txt"));
             Assert.Equal("Name,City,Amount;Bob,Oslo,20", Lines(d + "/oslo.txt"));
+            Assert.Equal("keep", File.ReadAllText(beside));
         }
 
         [Fact]
@@ -133,6 +138,11 @@ namespace NorreLix.Tests
             Assert.Equal("Name,City,Amount;Ann,Paris,10;Cid,Paris,5", Lines(d + "/hs_Paris.txt"));
             Assert.Equal("Name,Town;Ann,Paris;Cid,Paris", Lines(d + "/kp.txt"));
             Assert.Equal("H1|a;H2|b|c", Lines(d + "/out.txt"));
+
+            // The split lists each file with its number of lines, the header included, by one field and by two.
+            Assert.Equal(d + "/hs_Paris.txt,3;" + d + "/hs_Oslo.txt,2", Table(Run(false, "TMHSPLIT City FROM " + d + "/hs.tmc").ExecutingObject.TMHSplitResults));
+            Delimited(d, "hm", "Name,City,Amount\nAnn,Paris,10\nBob,Oslo,20\nCid,Paris,10\n");
+            Assert.Equal(d + "/hm_Paris_10.txt,3;" + d + "/hm_Oslo_20.txt,2", Table(Run(false, "TMHSPLIT City, Amount FROM " + d + "/hm.tmc").ExecutingObject.TMHSplitResults));
         }
 
         [Fact]
@@ -144,6 +154,7 @@ namespace NorreLix.Tests
             File.WriteAllText(d + "/big.txt", "H\n1\n2\n3\n");
             File.WriteAllText(d + "/flat.txt", "abcdefgh");
             File.WriteAllText(d + "/five.txt", "1\n2\n3\n4\n5\n");
+            File.WriteAllText(d + "/notes", "n");
             string cwd = Environment.CurrentDirectory;
             TMQLBatch b;
             try
@@ -156,6 +167,7 @@ namespace NorreLix.Tests
                     "TMFILE MOVE FROM fix.txt INTO sub",
                     "TMFILE RENAME FROM " + d + "/sub/data.txt INTO " + d + "/sub/renamed.txt",
                     "TMFILE DELETE FROM " + d + "/new.txt",
+                    "TMFILE DELETE FROM " + d + "/notes",
                     "TMFILE SPLIT, LINES(2), HEADER(ADD) FROM " + d + "/big.txt INTO " + d + "/parts",
                     "TMFILE SPLIT, FILES(4) FROM " + d + "/five.txt INTO " + d + "/parts",
                     "TMFILE JOIN, HEADER FROM " + d + "/parts/big*.txt INTO " + d + ",joined",
