@@ -962,10 +962,11 @@ namespace NorreLix
         /// <param name="SourceName">The file name with full path</param>
         public void SaveProfile(string SourceName)
         {
+            StreamWriter stwrSource = null;
             try
             {
                 string cnString = TextToXML(strConnectionString.Trim());
-                StreamWriter stwrSource = new StreamWriter(SourceName, false, System.Text.Encoding.Unicode);
+                stwrSource = new StreamWriter(SourceName, false, System.Text.Encoding.Unicode);
                 stwrSource.WriteLine("<?xml version=\"1.0\" encoding=\"utf-16\" ?>");
                 stwrSource.WriteLine("<Source name=\"" + cnString + "\">");
                 stwrSource.WriteLine("  <Connection>" + cnString + "</Connection>");
@@ -1028,6 +1029,7 @@ namespace NorreLix
             }
             catch (Exception err)
             {
+                if (stwrSource != null) stwrSource.Close();
                 ApplicationException SaveProfileErr = new ApplicationException("Save Profile:" + err.Message);
                 SaveProfileErr.Source = "System";
                 throw SaveProfileErr;
@@ -1234,7 +1236,7 @@ namespace NorreLix
                         break;
 
                     case "MSSQL":
-                        for (i = 0; i < intFieldCount; i++) FieldArray[i].Text = reader.GetSqlString(i).ToString();
+                        for (i = 0; i < intFieldCount; i++) FieldArray[i].Text = Convert.ToString(reader[i]);
 
                         break;
 
@@ -1301,6 +1303,15 @@ namespace NorreLix
             OUTConnection.TableName = TableName;
             OUTConnection.Type = Type;
             OUTConnection.TMCFileEncoding = TMCFileEncoding;
+            OUTConnection.TMCCryptoEnable = TMCCryptoEnable;
+            OUTConnection.TMCCryptoIgnoreRead = TMCCryptoIgnoreRead;
+            OUTConnection.TMCCryptoIgnoreWrite = TMCCryptoIgnoreWrite;
+            OUTConnection.TMCCryptoPassPhrase = TMCCryptoPassPhrase;
+            OUTConnection.TMCCryptoSaltValue = TMCCryptoSaltValue;
+            OUTConnection.TMCCryptoHashAlgorithm = TMCCryptoHashAlgorithm;
+            OUTConnection.TMCCryptoPasswordIterations = TMCCryptoPasswordIterations;
+            OUTConnection.TMCCryptoInitVector = TMCCryptoInitVector;
+            OUTConnection.TMCCryptoKeySize = TMCCryptoKeySize;
             OUTConnection.FieldArray = new TMField[FieldArray.Length];
 
             TMField Field;
@@ -1639,6 +1650,11 @@ namespace NorreLix
                     stwr.Close();
                     stwr.Dispose();
                 }
+                if (SQLConn != null)
+                {
+                    SQLConn.Close();
+                    SQLConn.Dispose();
+                }
 
 
                 ApplicationException OpenFileErr = new ApplicationException("Open File:" + err.Message);
@@ -1734,6 +1750,8 @@ namespace NorreLix
             }
             catch (Exception err)
             {
+                if (command != null) command.Dispose();
+                if (SQLConn != null) SQLConn.Dispose();
 
                 ApplicationException CloseErr = new ApplicationException("Close File:" + err.Message);
                 CloseErr.Source = "System";
@@ -1777,12 +1795,16 @@ namespace NorreLix
                             {
                                 ComposedLine.Length = 0;
                                 ComposedLine.Append(line);
+                                string RecordLines = line;
                                 while (!IsLineComplete(ComposedLine.ToString(), charDelimiter, charQuote))
                                 {
                                     line = sr.ReadLine();
                                     if (line == null) break;
+                                    RecordLines += Environment.NewLine + line;
                                     if (ComposedLine.Length > 0) ComposedLine.Append(" " + line); else ComposedLine.Append(line);
                                 }
+                                // InputLine gives the whole record as read, all its lines.
+                                line = RecordLines;
                                 if (TMCCryptoEnable && !TMCCryptoIgnoreRead)
                                     LoadFields(DecryptLine(ComposedLine.ToString()));
                                 else
@@ -2098,6 +2120,8 @@ namespace NorreLix
 
                 ParsedFields = SplitDelimitedTextLine(line, charDelimiter, charQuote);
                 Fields.Clear();
+                FieldArray = new TMField[ParsedFields.Count];
+                intFieldCount = ParsedFields.Count;
                 foreach (string myField in ParsedFields)
                 {
                     TMField myFld = new TMField();
@@ -2113,6 +2137,7 @@ namespace NorreLix
 
                     myFld.Name = FieldName;
                     Fields.Add(myFld);
+                    FieldArray[Index] = myFld;
                     Index++;
                 }
                 sr.Close();
@@ -2120,6 +2145,7 @@ namespace NorreLix
             }
             catch (Exception err)
             {
+                if (sr != null) sr.Close();
                 ApplicationException LoadDelimitedLineErr = new ApplicationException("Load Fields From File:" + err.Message);
                 LoadDelimitedLineErr.Source = "System";
                 throw LoadDelimitedLineErr;
@@ -2324,7 +2350,7 @@ namespace NorreLix
 
                 sr = new StreamReader(strConnectionString, TMCFileEncoding);
 
-                stwr = new StreamWriter(stringtempFile, true, TMCFileEncoding);
+                stwr = new StreamWriter(stringtempFile, false, TMCFileEncoding);
 
 
                 line = sr.ReadLine();
@@ -2344,6 +2370,8 @@ namespace NorreLix
             }
             catch (Exception err)
             {
+                if (sr != null) sr.Close();
+                if (stwr != null) stwr.Close();
                 ApplicationException EncryptErr = new ApplicationException("Load Fields From File:" + err.Message);
                 EncryptErr.Source = "System";
                 throw EncryptErr;
@@ -2363,7 +2391,7 @@ namespace NorreLix
                 sr = new StreamReader(FileName, TMCFileEncoding);
 
 
-                stwr = new StreamWriter(stringtempFile, true, TMCFileEncoding);
+                stwr = new StreamWriter(stringtempFile, false, TMCFileEncoding);
 
 
                 line = sr.ReadLine();
@@ -2383,6 +2411,8 @@ namespace NorreLix
             }
             catch (Exception err)
             {
+                if (sr != null) sr.Close();
+                if (stwr != null) stwr.Close();
                 ApplicationException EncryptErr = new ApplicationException("Load Fields From File:" + err.Message);
                 EncryptErr.Source = "System";
                 throw EncryptErr;
@@ -2400,7 +2430,7 @@ namespace NorreLix
 
                 sr = new StreamReader(strConnectionString, TMCFileEncoding);
 
-                stwr = new StreamWriter(stringtempFile, true, TMCFileEncoding);
+                stwr = new StreamWriter(stringtempFile, false, TMCFileEncoding);
 
 
                 line = sr.ReadLine();
@@ -2420,6 +2450,8 @@ namespace NorreLix
             }
             catch (Exception err)
             {
+                if (sr != null) sr.Close();
+                if (stwr != null) stwr.Close();
                 ApplicationException EncryptErr = new ApplicationException("Load Fields From File:" + err.Message);
                 EncryptErr.Source = "System";
                 throw EncryptErr;
@@ -2439,7 +2471,7 @@ namespace NorreLix
 
                 sr = new StreamReader(FileName, TMCFileEncoding);
 
-                stwr = new StreamWriter(stringtempFile, true, TMCFileEncoding);
+                stwr = new StreamWriter(stringtempFile, false, TMCFileEncoding);
 
 
                 line = sr.ReadLine();
@@ -2459,6 +2491,8 @@ namespace NorreLix
             }
             catch (Exception err)
             {
+                if (sr != null) sr.Close();
+                if (stwr != null) stwr.Close();
                 ApplicationException EncryptErr = new ApplicationException("Load Fields From File:" + err.Message);
                 EncryptErr.Source = "System";
                 throw EncryptErr;
@@ -2472,12 +2506,12 @@ namespace NorreLix
         {
             string stringtempFile="";
 
-            if (OriginalFileName.IndexOf(".") > 0)
+            if (Path.GetExtension(OriginalFileName).Length > 0)
             {
                 if (!OriginalFileName.ToUpper().EndsWith("BAK"))
-                    stringtempFile = OriginalFileName.Substring(0, OriginalFileName.IndexOf(".")) + ".bak";
+                    stringtempFile = Path.ChangeExtension(OriginalFileName, ".bak");
                 else
-                    stringtempFile = OriginalFileName.Substring(0, OriginalFileName.IndexOf(".")) + ".ba1";
+                    stringtempFile = Path.ChangeExtension(OriginalFileName, ".ba1");
 
             }
             else

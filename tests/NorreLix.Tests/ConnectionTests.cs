@@ -51,6 +51,12 @@ namespace NorreLix.Tests
 
             l.DeleteProfile(tmc);
             Assert.False(File.Exists(tmc));
+
+            File.WriteAllText(dir + "/in.csv", "A;B\n1;2\n");
+            var d = new TMConnection { Type = "DELIMITED", Delimiter = ";", ConnectionString = dir + "/in.csv" };
+            d.LoadFieldsFromDelimitedLine(true);
+            Assert.Equal(2, d.Count);
+            Assert.Equal("B", d.Field(2).Name);
         }
 
         [Fact]
@@ -89,6 +95,7 @@ namespace NorreLix.Tests
             Assert.Equal("x,1", c.RetriveFieldValueByName("A"));
             Assert.Equal("plain", c.RetriveFieldValueByName("B"));
             Assert.Equal("two lines", c.RetriveFieldValueByName("C"));
+            Assert.Equal("\"x,1\",plain,\"two" + Environment.NewLine + "lines\"", c.InputLine);
             c.ReadNextLineParsed();
             Assert.True(c.EOF);
         }
@@ -176,6 +183,25 @@ namespace NorreLix.Tests
             c.ReadNextLineParsed();
             Assert.Equal("2", c.RetriveFieldValueByName("B"));
             c.Close();
+
+            var copy = new TMConnection();
+            c.Clone(copy);
+            copy.Open(true);
+            copy.ReadNextLineParsed();
+            copy.ReadNextLineParsed();
+            Assert.Equal("2", copy.RetriveFieldValueByName("B"));
+            copy.Close();
+
+            // In a folder with a dot, beside an older data.bak: the temporary file is the folder's data.bak, written afresh.
+            string dotted = dir + ".d";
+            Directory.CreateDirectory(dotted);
+            File.WriteAllText(dir + ".bak", "other");
+            File.WriteAllText(dotted + "/data.bak", "old\n");
+            File.WriteAllText(dotted + "/data.csv", "A,B\n1,2\n");
+            c.Encrypt(dotted + "/data.csv");
+            c.Decrypt(dotted + "/data.csv");
+            Assert.Equal(new[] { "A,B", "1,2" }, File.ReadAllLines(dotted + "/data.csv"));
+            Assert.Equal("other", File.ReadAllText(dir + ".bak"));
         }
 
         [Fact]

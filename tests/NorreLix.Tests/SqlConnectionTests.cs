@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Mono.Data.Sqlite;
 using NorreLix;
 using Xunit;
 
@@ -39,6 +40,17 @@ namespace NorreLix.Tests
             for (read.ReadNextLineParsed(); !read.EOF; read.ReadNextLineParsed())
                 got += read.Field(1).Text + "|" + read.Field(2).Text + ";";
             Assert.Equal("1|Ann;22|Bob Smith;", got);
+
+            using (var db = new SqliteConnection("Data Source=" + Path.Combine(dir, "local.TM.db")))
+            {
+                db.Open();
+                new SqliteCommand("create table Scores (Id int, Name varchar(10)); insert into Scores values (7, null)", db).ExecuteNonQuery();
+            }
+            var scores = new TMConnection(Profile(dir, "Scores"));
+            scores.Open(true);
+            scores.ReadNextLineParsed();
+            Assert.Equal("7|", scores.Field(1).Text + "|" + scores.Field(2).Text);
+            scores.Close();
 
             var missing = new TMConnection(Profile(dir, "Nobody"));
             var err = Assert.Throws<ApplicationException>(() => missing.Open(true));
