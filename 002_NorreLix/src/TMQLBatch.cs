@@ -306,13 +306,14 @@ namespace NorreLix
                             strCommand = "";
                             AllCommandsIndex = -1;
                             // Matching uses StartsWith on the untrimmed, upper-cased line, so a
-                            // command word must begin in the first column. The first entry in
+                            // command word must begin in the first column and be a whole word
+                            // (INTO is not INT). The first entry in
                             // AllCommands that matches wins, so the order of the array matters.
                             foreach (string IDCommand in AllCommands)
                             {
                                 AllCommandsIndex++;
 
-                                if (strLine.ToUpper().StartsWith(IDCommand))
+                                if (strLine.ToUpper().StartsWith(IDCommand) && (strLine.Length == IDCommand.Length || !char.IsLetterOrDigit(strLine[IDCommand.Length])))
                                 {
                                     strCommand = IDCommand;
                                     break;
@@ -335,9 +336,8 @@ namespace NorreLix
                             // until one of those extensions appears once outside literals.
                             if (strCommand == "INSERT")
                             {
-                               // CheckLineForExtensions reads literal positions from AllLiterals.
-                               // Nothing in this method refills that list, so the positions come
-                               // from the last FindAllLiterals call.
+                               // CheckLineForExtensions reads literal positions from AllLiterals,
+                               // which it fills from the line first.
                                bInsertCanHaveExtensions = CheckLineForExtensions(strLine.ToUpper(), (strLine.IndexOf(strCommand) + 2), InsertExtensions);
                             }
                             strNormalizedLine = strLine.Trim();
@@ -943,6 +943,7 @@ namespace NorreLix
         private bool CheckLineForExtensions(string INLine, int StartFrom, string[] Extensions)
         {
             string LineFromExtensions = INLine.Substring(StartFrom);
+            FindAllLiterals(INLine);
             foreach (string strExtension in Extensions)
             {
                 if (NumberOfOccurrences(INLine, strExtension)) { 
@@ -1144,7 +1145,7 @@ namespace NorreLix
             if (ParsedStatament.CommandParsed.CommandPlus == "COPY" || ParsedStatament.CommandParsed.CommandPlus == "MOVE" || ParsedStatament.CommandParsed.CommandPlus == "RENAME")
             {
                 System.IO.FileInfo fiCommandParsedInfo = new System.IO.FileInfo(Data);
-                string strMetadata = Data.Replace(fiCommandParsedInfo.Extension, "") + ".tmc";
+                string strMetadata = System.IO.Path.ChangeExtension(Data, ".tmc");
                 if (System.IO.File.Exists(strMetadata))
                 {
                     //Check not to backup .tmc not to overwrite it

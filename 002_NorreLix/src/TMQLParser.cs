@@ -86,6 +86,8 @@ namespace NorreLix
         public bool ParseQuery(string TMQuery,bool TMLateBinding,bool TMKeepDLL,string DLLNameStartsWith)
         {
             LateBinding = TMLateBinding;
+            KeepDLLs = TMKeepDLL;
+            this.DLLNameStartsWith = DLLNameStartsWith;
             
             try
             {
@@ -549,6 +551,9 @@ namespace NorreLix
             bool SelectFound = false;
             //Bool variables used for searhing the query for key words
             //Command structur that will be retuned.
+            //A new command for each query, so nothing is kept from the previous query.
+            TMC = new TMCommand();
+            IsFileSysCommand = false;
             TMC.Command = "";
             TMC.AllFunctionsAndProperties = INAllFunctionsAndProperties;
             TMC.AllLiterals = INAllLiterals;
@@ -570,6 +575,10 @@ namespace NorreLix
                         TMC.InMemoryCommand = TempQuery.Substring(1, TempQuery.IndexOf("]") - 1);
                         InMemoryProcess.Initialize(TempQuery.Substring(1, TempQuery.IndexOf("]") - 1));
                         TempQuery = TempQuery.Substring(TempQuery.IndexOf("]") + 1).Trim();
+                        // Keywords and positions are then found in the statement without the [...] section.
+                        TempUpperQuery = TempQuery.ToUpper();
+                        Command.Text = TempQuery;
+                        FindAllLiterals();
                     }
                     else
                     {
@@ -1138,7 +1147,7 @@ namespace NorreLix
                                 if (Command.IsOK)
                                 {
                                     if (TMConn.TMCFileEncoding == System.Text.Encoding.Default) TMConn.LoadXMLProfile(TMVJoinTemplate);
-                                    else Command.From=Command.From.Substring(Command.From.IndexOf("(")).Trim();
+                                    else { Command.From=Command.From.Substring(0, Command.From.IndexOf("(")).Trim(); TMConn.LoadXMLProfile(TMVJoinTemplate); }
                                 }
                             }
                             else ResolveFileName(TempString);
@@ -1269,7 +1278,7 @@ namespace NorreLix
                     Command.AddStructuredError(0, "Parser", "Command", Command.FromInd, -1, "TM0001", "File Name Resolve failed. File " + INName + " does not exist.");
                     return;
                 }
-                string TempFile = TempFileInfo.FullName.Replace(TempFileInfo.Extension, "") + ".tmc";
+                string TempFile = Path.ChangeExtension(TempFileInfo.FullName, ".tmc");
                 if (File.Exists(TempFile))
                 {
                     TMConn.LoadProfile(TempFile);
@@ -1377,6 +1386,13 @@ namespace NorreLix
                     Command.AddStructuredError(0, "Parser", "Command", Command.FromInd, -1, "TM0001", "File Name Resolve failed. File " + INName + ". Extension " + TempFileInfo.Extension + " not found in global associations.Directory associations not set.");
                     return;
                 }
+                if (GlobalAssociations != null && DirectoryAssociations != null)
+                {
+                   Command.IsOK=false;
+                    Command.Errors +=" Connection error - File Name Resolve failed. File "+INName+". Extension "+TempFileInfo.Extension+" not found in Directory associations and Global associations.\r\n";
+                    Command.AddStructuredError(0, "Parser", "Command", Command.FromInd, -1, "TM0001", "File Name Resolve failed. File " + INName + ". Extension " + TempFileInfo.Extension + " not found in directory associations and global associations.");
+                    return;
+                }
             }
             catch (Exception ex)
             {
@@ -1438,7 +1454,7 @@ namespace NorreLix
                 try
                 {
                     FileInfo TF = new FileInfo(INFileName);
-                    TMConn.Name = TF.FullName.Replace(TF.Extension, "") + ".tmc";
+                    TMConn.Name = Path.ChangeExtension(TF.FullName, ".tmc");
                     CreateProfile = true;
                 }
                 catch
@@ -1702,7 +1718,7 @@ namespace NorreLix
                     }
                 if (i > 0)
                     {
-                        if (Command.Parameters.Trim().Substring(i, Command.Parameters.Trim().Length - i).Length == 0)
+                        if (Command.Parameters.Trim().Substring(i, Command.Parameters.Trim().Length - i).Length > 0)
                         {
                             Command.IsOK = false;
                             Command.Errors += Command.Command + " Parametr(s) error - \"Top\" and / or \"Offest\" parameters are not supported\r\n";
@@ -2352,8 +2368,8 @@ namespace NorreLix
                         if (ParameterValues.Length == 3)
                         {
                             Command.TMFJoin.TextFile = true;
-                            if (ParameterValues[1].ToUpper().Trim() != "HEADER" && ParameterValues[2].ToUpper().Trim() != "REMOVE"
-                                && (ParameterValues[2].ToUpper().Trim() != "HEADER" && ParameterValues[1].ToUpper().Trim() != "REMOVE"))
+                            if ((ParameterValues[1].ToUpper().Trim() != "HEADER" || ParameterValues[2].ToUpper().Trim() != "REMOVE")
+                                && (ParameterValues[2].ToUpper().Trim() != "HEADER" || ParameterValues[1].ToUpper().Trim() != "REMOVE"))
                             {
                                 Command.IsOK = false;
                                 Command.Errors += " TMFILE Parametr(s) error - " + ParameterValues[0].ToUpper() + " second and third parameter can be HEADER and REMOVE only \r\n";
@@ -2608,6 +2624,7 @@ namespace NorreLix
                                 return;
                             }
                             TMVJoinMarkerLinePosition = Values[j].ToUpper().Trim();
+                            IsCOntainsStartsEnds = true;
                             Temp = true;
                         }
                         if (Values[j].ToUpper().Trim() == "REMOVE")
@@ -2620,6 +2637,7 @@ namespace NorreLix
                                 return;
                             }
                             TMVJoinRemove = true;
+                            Remove = true;
                             Temp = true;
                         }
                         if (Values[j].ToUpper().Trim().StartsWith("'") || Values[j].ToUpper().Trim().EndsWith("'"))
@@ -2641,6 +2659,7 @@ namespace NorreLix
                                 return;
                             }
                             TMVJoinUseDelimiter = true;
+                            Separator = true;
                             if (Values[j] == "'\\t'") TMVJoinDelimiter = '\t';
                             else TMVJoinDelimiter = Convert.ToChar((Values[j].Substring(1, Values[j].Length - 2)));
                             Temp = true;
@@ -3669,7 +3688,7 @@ namespace NorreLix
             
             foreach (System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
-                oCompilerParameters.ReferencedAssemblies.Add(assembly.Location);
+                if (!assembly.IsDynamic && assembly.Location != "") oCompilerParameters.ReferencedAssemblies.Add(assembly.Location);
             }
             
             
@@ -3999,7 +4018,7 @@ namespace NorreLix
             oCompilerParameters.MainClass = "TMQLWhereClassLibrary.Where";
             foreach (System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
-                oCompilerParameters.ReferencedAssemblies.Add(assembly.Location);
+                if (!assembly.IsDynamic && assembly.Location != "") oCompilerParameters.ReferencedAssemblies.Add(assembly.Location);
             }            
             string WhereMethod = "";
             string CSCode = "";

@@ -104,6 +104,14 @@ namespace NorreLix.Tests
             TMQLBatch ok = RunTransaction(d, new[] { "UPDATE " + d + "/data.tmc SET Amount = \"7\"" });
             Assert.False(ok.ExecutionFailed, Rows(ok.Errors));
             Assert.Contains("Ann,Paris,7", File.ReadAllText(d + "/data.txt"));
+
+            // A TMFILE COPY of a file without an extension is listed with its .tmc.
+            File.Copy(d + "/data.txt", d + "/plain");
+            File.WriteAllText(d + "/plain.tmc", ParserTests.Profile(d + "/plain", false));
+            TMQLBatch c = Run(d, new[] { "TMFILE COPY FROM " + d + "/plain INTO " + d + "/plain2" }, t => t.Transactional = true, false);
+            c.LoadDataSources();
+            c.LoadBackup();
+            Assert.Equal(d + "/plain|" + d + "/plain.tmc", c.BackupStructure[0].Destination + "|" + c.BackupStructure[0].Connection);
         }
 
         [Fact]

@@ -95,6 +95,29 @@ namespace NorreLix.Tests
             u.DLLTempPath = StatementTests.Code;
             Assert.False(u.CheckBatch(new[] { "SELECT Name FROM " + d + "/data.tmc", "", "FETCH Name FROM " + d + "/data.tmc" }));
             Assert.StartsWith("Error|Parser|3|3|TM00001|Batch Parse - Invalid Command.FETCH", Errors(u));
+
+            // A statement's first line starting with INTO is no INT statement.
+            var t = new TMQLBatch(null, null, null);
+            t.DLLTempPath = StatementTests.Code;
+            Assert.False(t.CheckBatch(new[] { "TMFILE COPY FROM " + d + "/data.txt", "", "INTO " + d + "/copy.txt" }));
+            Assert.StartsWith("Error|Parser|3|3|TM00001|Batch Parse - Invalid Command.INTO", Errors(t));
+        }
+
+        [Fact]
+        public void OneParserParsesQueriesInTurn()
+        {
+            string d = DataFolder();
+            var p = new TMQLParser();
+            Assert.True(p.ParseQuery("SELECT Name FROM " + d + "/data.txt WHERE City == \"Paris\""), p.Errors);
+            Assert.True(p.ParseQuery("SELECT City FROM " + d + "/data.txt"), p.Errors);
+            Assert.Equal("", p.CommandParsed.Where);
+            Assert.True(p.ParseQuery("TMFILE COPY FROM " + d + "/data.txt INTO " + d + "/copy.txt"), p.Errors);
+            Assert.True(p.ParseQuery("SELECT Name FROM " + d + "/dest.txt"), p.Errors);
+            Assert.Equal(d + "/dest.txt", p.Connection.ConnectionString);
+            // A leading in-memory section in square brackets.
+            Assert.True(p.ParseQuery("[K1] INSERT Name, City, Amount INTO " + d + "/dest.tmc SELECT Name, City FROM " + d + "/data.tmc"), p.Errors);
+            Assert.True(p.CommandParsed.InMemoryExists && p.CommandParsed.IsExtended);
+            Assert.Equal("SELECT Name, City FROM " + d + "/data.tmc", p.CommandParsed.Value.Trim());
         }
 
         [Fact]
@@ -109,7 +132,10 @@ namespace NorreLix.Tests
                 { "SELECT Name FROM " + d + "/data.txt WHERE City == \"Paris\"", d + "/data.txt", "Name,City,Amount" },
                 { "SELECT FIELD1 FROM " + d + "/plain.txt(_Template_2_PIPE)", d + "/plain.txt", "FIELD0,FIELD1" },
                 { "SELECT B FROM " + d + "/plain.txt(Pipe2) WHERE B == \"b\"", d + "/plain.txt", "A,B" },
-                { "SELECT FIELD2 FROM " + d + "/plain.txt(_Template_3_FIX'3,6,4')", d + "/plain.txt", "FIELD0,FIELD1,FIELD2" } };
+                { "SELECT FIELD2 FROM " + d + "/plain.txt(_Template_3_FIX'3,6,4')", d + "/plain.txt", "FIELD0,FIELD1,FIELD2" },
+                { "SELECT Name FROM " + d + "/noext", d + "/noext", "Name,City,Amount" } };
+            File.Copy(Path.Combine(d, "data.txt"), Path.Combine(d, "noext"));
+            File.WriteAllText(Path.Combine(d, "noext.tmc"), Profile(Path.Combine(d, "noext")));
             for (int i = 0; i < cases.GetLength(0); i++)
             {
                 var p = new TMQLParser(repo, null, null);
@@ -122,6 +148,22 @@ namespace NorreLix.Tests
             TMStructuredError e = n.CommandParsed.ErrorsStructures[0];
             Assert.Equal("TM0001", e.ErrorCode);
             Assert.Contains("Template Nope not in repository", e.ErrorMessage);
+
+            // Associations that do not name the file's folder or extension.
+            var dirs = new TMPEntitiesFlex();
+            dirs.Add(d + "/other", ".txt", "", "", "Pipe2");
+            var globals = new TMPEntitiesFlex();
+            globals.Add(".csv", "GLA", "", "Pipe2");
+            var a = new TMQLParser(repo, dirs, globals);
+            Assert.False(a.ParseQuery("DELETE FROM " + d + "/plain.txt"));
+            Assert.Equal("TM0001", a.CommandParsed.ErrorsStructures[0].ErrorCode);
+
+            // A vertical join source with a code page suffix.
+            var v = new TMQLParser();
+            Assert.True(v.ParseQuery("TMVJOIN FIRST, \"a\" FROM " + d + "/plain.txt(CP1252) INTO " + d + "/joined.txt"), v.Errors);
+            Assert.Equal(d + "/plain.txt", v.CommandParsed.From);
+            Assert.Equal(1252, v.Connection.TMCFileEncoding.CodePage);
+            Assert.Equal("Line", v.Connection.FieldArray[0].Name);
         }
 
         static string Errors(TMQLBatch b)
