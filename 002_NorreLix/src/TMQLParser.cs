@@ -551,9 +551,10 @@ namespace NorreLix
             bool SelectFound = false;
             //Bool variables used for searhing the query for key words
             //Command structur that will be retuned.
-            //A new command for each query, so nothing is kept from the previous query.
+            //A new command and output list for each query, so nothing is kept from the previous query.
             TMC = new TMCommand();
             IsFileSysCommand = false;
+            TMOut = new TMOutputs();
             TMC.Command = "";
             TMC.AllFunctionsAndProperties = INAllFunctionsAndProperties;
             TMC.AllLiterals = INAllLiterals;

@@ -111,6 +111,7 @@ namespace NorreLix.Tests
             Assert.True(p.ParseQuery("SELECT Name FROM " + d + "/data.txt WHERE City == \"Paris\""), p.Errors);
             Assert.True(p.ParseQuery("SELECT City FROM " + d + "/data.txt"), p.Errors);
             Assert.Equal("", p.CommandParsed.Where);
+            Assert.Single(p.Output);
             Assert.True(p.ParseQuery("TMFILE COPY FROM " + d + "/data.txt INTO " + d + "/copy.txt"), p.Errors);
             Assert.True(p.ParseQuery("SELECT Name FROM " + d + "/dest.txt"), p.Errors);
             Assert.Equal(d + "/dest.txt", p.Connection.ConnectionString);
