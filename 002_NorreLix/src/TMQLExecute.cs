@@ -2378,7 +2378,7 @@ namespace NorreLix
                         // generated code can use the same types as the host.
                         foreach (Assembly z in AppDomain.CurrentDomain.GetAssemblies())
                         {
-                            cp.ReferencedAssemblies.Add(z.Location);
+                            if (!z.IsDynamic && z.Location != "") cp.ReferencedAssemblies.Add(z.Location);
                         }
                         // Where clause, FROM file and INTO file.
                         strInstring = new object[3];
@@ -2457,7 +2457,7 @@ namespace NorreLix
 
                         foreach (Assembly z in AppDomain.CurrentDomain.GetAssemblies())
                         {
-                            cp.ReferencedAssemblies.Add(z.Location);
+                            if (!z.IsDynamic && z.Location != "") cp.ReferencedAssemblies.Add(z.Location);
                         }
 
                         // Count of Where Clause parameters: named fields, FIELD_# fields, _RowID, INFromFile and INIntoFile.
@@ -2548,7 +2548,7 @@ namespace NorreLix
                         cp.MainClass = "TMQLWhereClassLibrary.Where";
                         foreach (Assembly z in AppDomain.CurrentDomain.GetAssemblies())
                         {
-                            cp.ReferencedAssemblies.Add(z.Location);
+                            if (!z.IsDynamic && z.Location != "") cp.ReferencedAssemblies.Add(z.Location);
                         }
                         // 3 is for Where Clause, FromFile and IntoFile.
                         strInstring = new object[3];
@@ -2602,7 +2602,7 @@ namespace NorreLix
                         cp1.MainClass = "TMQLWhereClassLibrary.Where";
                         foreach (Assembly z in AppDomain.CurrentDomain.GetAssemblies())
                         {
-                            cp1.ReferencedAssemblies.Add(z.Location);
+                            if (!z.IsDynamic && z.Location != "") cp1.ReferencedAssemblies.Add(z.Location);
                         }
                         // Count of Where Clause parameters: named fields, FIELD_# fields, _RowID, INFromFile and INIntoFile.
                         int wc = 0;
@@ -2786,7 +2786,7 @@ namespace NorreLix
                 // Add an assembly reference.
                 foreach (Assembly z in AppDomain.CurrentDomain.GetAssemblies())
                 {
-                    parameters.ReferencedAssemblies.Add(z.Location);
+                    if (!z.IsDynamic && z.Location != "") parameters.ReferencedAssemblies.Add(z.Location);
                 }
 
                 String s = "";
@@ -2832,7 +2832,7 @@ namespace NorreLix
 
                 foreach (Assembly z in AppDomain.CurrentDomain.GetAssemblies())
                 {
-                    parameters.ReferencedAssemblies.Add(z.Location);
+                    if (!z.IsDynamic && z.Location != "") parameters.ReferencedAssemblies.Add(z.Location);
                 }
                 string s = "";
                 // The same @@RowID renaming as in PrepareFunctions. Both compile paths must
