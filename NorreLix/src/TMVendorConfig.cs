@@ -1,9 +1,0 @@
-using System.Xml.Serialization;
-
-namespace NorreLix
-{
-}
-
-namespace NorreLix
-{
-}
