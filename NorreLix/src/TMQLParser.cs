@@ -181,7 +181,7 @@ namespace NorreLix
             bool CommentLine = false;
             char LastChar = System.Convert.ToChar(" ");
             char FirstChar = ' ';
-            bool DoublQuotes=false;
+            bool SingleQuotes=false;
             char[] Delimiters = { ' ', '(', ')', '+', '-', '/', '*', ',', '[', ']', '{', '}' };
             TMSimpleComponent TempSimpleComponent = new TMSimpleComponent();
             int i = 0;
@@ -189,7 +189,7 @@ namespace NorreLix
             {
                 if (StringLiteral)
                 {
-                    if (DoublQuotes)
+                    if (SingleQuotes)
                     {
                         if (LastChar != '\\' && TMQuery[i] == System.Convert.ToChar("'"))
                         {
@@ -251,7 +251,7 @@ namespace NorreLix
                             TempSimpleComponent.From = i;
                             TempSimpleComponent.IsOK=true;
                             StringLiteral = true;
-                            DoublQuotes = true;
+                            SingleQuotes = true;
                         }
                     }
                     if (TMQuery[i] == System.Convert.ToChar("\"") && !CommentLine)
@@ -261,7 +261,7 @@ namespace NorreLix
                     TempSimpleComponent = new TMSimpleComponent();
                             TempSimpleComponent.From = i;
                             StringLiteral = true;
-                            DoublQuotes = false;
+                            SingleQuotes = false;
                         }
                     }
                 }
@@ -276,7 +276,7 @@ namespace NorreLix
             if (StringLiteral)
             {
                 i--;
-                if ((TMQuery[i] == System.Convert.ToChar("'") && DoublQuotes) | (TMQuery[i] == System.Convert.ToChar("\"") && !DoublQuotes))
+                if ((TMQuery[i] == System.Convert.ToChar("'") && SingleQuotes) | (TMQuery[i] == System.Convert.ToChar("\"") && !SingleQuotes))
                 {
                     TempSimpleComponent.To = i;
                     TempSimpleComponent.TextAll = TempSimpleComponent.TextAll + TMQuery[i];
@@ -316,7 +316,7 @@ namespace NorreLix
             char[] TMQuery = Command.Text.ToCharArray(); //TM query is converted to char array.
             bool IsFunctionsOrProperty = false;
             int BracketsOpen = 0;
-            int BracketsOpen1=0;
+            int BracketDepth=0;
             TMSimpleComponent TempSimpleComponent=new TMSimpleComponent();
             int i = 0;
             while (i < Command.Text.Length)
@@ -329,8 +329,8 @@ namespace NorreLix
                         {
                             case (')'):
                                 BracketsOpen++;
-                                BracketsOpen1--;
-                                if (BracketsOpen1 == 0)
+                                BracketDepth--;
+                                if (BracketDepth == 0)
                                 {
                                     TempSimpleComponent.TextAll = TempSimpleComponent.TextAll + TMQuery[i];
                                     TempSimpleComponent.Length++;
@@ -353,7 +353,7 @@ namespace NorreLix
                             case ('+'):
                             case ('-'):
                             case ('/'):
-                                if (BracketsOpen1 == 0)
+                                if (BracketDepth == 0)
                                 {
                                     TempSimpleComponent.Text = TempSimpleComponent.TextAll.Substring(1);
                                     TempSimpleComponent.IsOK = true;
@@ -371,7 +371,7 @@ namespace NorreLix
                                 if (TMQuery[i] == '(')
                                 {
                                     BracketsOpen++;
-                                    BracketsOpen1++;
+                                    BracketDepth++;
                                 }
                                 TempSimpleComponent.TextAll = TempSimpleComponent.TextAll + TMQuery[i];
                                 TempSimpleComponent.Length++;
@@ -410,7 +410,7 @@ namespace NorreLix
             }
             if (IsFunctionsOrProperty)
             {
-                if (TMQuery[i - 1] == ')' && BracketsOpen1 == 0) TempSimpleComponent.IsOK = true;
+                if (TMQuery[i - 1] == ')' && BracketDepth == 0) TempSimpleComponent.IsOK = true;
                 else TempSimpleComponent.IsOK = false;
                 Command.AllFunctionsAndProperties.Add(TempSimpleComponent);
             }
@@ -1782,7 +1782,7 @@ namespace NorreLix
             int j = 0;
             int k = 0;
             string TempString = "";
-            bool Constant = false;
+            bool FieldFound = false;
             bool AsFound = false;
             try
             {
@@ -1940,15 +1940,15 @@ namespace NorreLix
                             {
                                 if (TMConn.FieldArray != null)
                                 {
-                                    Constant = false;
+                                    FieldFound = false;
                                     k = 0;
-                                    while (k < TMConn.FieldArray.Length && !Constant)
+                                    while (k < TMConn.FieldArray.Length && !FieldFound)
                                     {
                                         if (TMConn.FieldArray[k].Name.ToUpper() == Values[j].ToUpper())
                                         {
                                             OutputFields[j].INFieldInd = k;
                                             OutputFields[j].INFieldName = Values[j];
-                                            Constant = true;
+                                            FieldFound = true;
                                             AsFound = true;
                                         }
                                         k++;
@@ -2560,7 +2560,7 @@ namespace NorreLix
         {
             int i = 0;
             int j = 0;
-            bool Temp = false;
+            bool ValidParameter = false;
             try
             {
                 i = CheckTopAndOffset();
@@ -2614,7 +2614,7 @@ namespace NorreLix
                     bool IsCOntainsStartsEnds=false;
                     for (j = vl + 1; j < Values.Length; j++)
                     {
-                        Temp = false;
+                        ValidParameter = false;
                         if (Values[j].ToUpper().Trim() == "STARTS" || Values[j].ToUpper().Trim() == "ENDS" || Values[j].ToUpper().Trim() == "CONTAINS")
                         {
                             if (IsCOntainsStartsEnds)
@@ -2626,7 +2626,7 @@ namespace NorreLix
                             }
                             TMVJoinMarkerLinePosition = Values[j].ToUpper().Trim();
                             IsCOntainsStartsEnds = true;
-                            Temp = true;
+                            ValidParameter = true;
                         }
                         if (Values[j].ToUpper().Trim() == "REMOVE")
                         {
@@ -2639,7 +2639,7 @@ namespace NorreLix
                             }
                             TMVJoinRemove = true;
                             Remove = true;
-                            Temp = true;
+                            ValidParameter = true;
                         }
                         if (Values[j].ToUpper().Trim().StartsWith("'") || Values[j].ToUpper().Trim().EndsWith("'"))
                         {
@@ -2663,10 +2663,10 @@ namespace NorreLix
                             Separator = true;
                             if (Values[j] == "'\\t'") TMVJoinDelimiter = '\t';
                             else TMVJoinDelimiter = Convert.ToChar((Values[j].Substring(1, Values[j].Length - 2)));
-                            Temp = true;
+                            ValidParameter = true;
                         }
 
-                        if (!Temp)
+                        if (!ValidParameter)
                         {
                             Command.IsOK = false;
                             Command.Errors += " TMVJoin Parametr(s) error - Invalid parameter "+Values[j]+" \r\n";
@@ -2691,7 +2691,7 @@ namespace NorreLix
             int j = 0;
             int k = 0;
             string TempString = "";
-            bool Constant = false;
+            bool FieldFound = false;
             bool AsFound = false;
             string[] Values;
             string Field;
@@ -2820,9 +2820,9 @@ namespace NorreLix
                                 else
                                 {
                                     OutputFields[j].INFieldName = Field;
-                                    Constant = false;
+                                    FieldFound = false;
                                     k = 0;
-                                    while (k < TMConn.FieldArray.Length && !Constant)
+                                    while (k < TMConn.FieldArray.Length && !FieldFound)
                                     {
                                         if (TMConn.FieldArray[k].Name.ToUpper() == Values[j].ToUpper())
                                         {
@@ -2830,7 +2830,7 @@ namespace NorreLix
                                             if (Field == "") OutputFields[j].INFieldName = Values[j];
                                             if (OrigField != string.Empty) OutputFields[j].OriginalFieldName = OrigField;
                                             else OutputFields[j].OriginalFieldName = Values[j];
-                                            Constant = true;
+                                            FieldFound = true;
                                             AsFound = true;
                                         }
                                         k++;
@@ -2969,7 +2969,7 @@ namespace NorreLix
             int j = 0;
             int k = 0;
             string TempString = "";
-            bool Constant = false;
+            bool FieldFound = false;
             bool AsFound = false;
             string[] Values;
             string Field;
@@ -3074,9 +3074,9 @@ namespace NorreLix
                             else
                             {
                                 OutputFields[j].INFieldName = Field;
-                                Constant = false;
+                                FieldFound = false;
                                 k = 0;
-                                while (k < TMConn.FieldArray.Length && !Constant)
+                                while (k < TMConn.FieldArray.Length && !FieldFound)
                                 {
                                     if (TMConn.FieldArray[k].Name.ToUpper() == Values[j].ToUpper())
                                     {
@@ -3084,7 +3084,7 @@ namespace NorreLix
                                         if (Field == "") OutputFields[j].INFieldName = Values[j];
                                         if (OrigField != string.Empty) OutputFields[j].OriginalFieldName = OrigField;
                                         else OutputFields[j].OriginalFieldName = Values[j];
-                                        Constant = true;
+                                        FieldFound = true;
                                         AsFound = true;
                                     }
                                     k++;
@@ -3331,7 +3331,7 @@ namespace NorreLix
             int j = 0;
             int k = 0;
             string TempString = "";
-            bool Constant = false;
+            bool FieldFound = false;
             bool AsFound = false;
             string[] Values;
             string Field = "";
@@ -3381,15 +3381,15 @@ namespace NorreLix
                                 }
                                 if (!AsFound && TempString.Trim().Length == 0)
                                 {
-                                    Constant = false;
+                                    FieldFound = false;
                                     k = 0;
-                                    while (k < TMConn.FieldArray.Length && !Constant)
+                                    while (k < TMConn.FieldArray.Length && !FieldFound)
                                     {
                                         if (TMConn.FieldArray[k].Name.ToUpper() == Field.ToUpper())
                                         {
                                             OutputFields[j].OutFieldInd = k;
                                             OutputFields[j].OutFieldName = Field;
-                                            Constant = true;
+                                            FieldFound = true;
                                             AsFound = true;
                                         }
                                         k++;
@@ -3478,15 +3478,15 @@ namespace NorreLix
                                 }
                                 else
                                 {
-                                    Constant = false;
+                                    FieldFound = false;
                                     k = 0;
-                                    while (k < TMConn.FieldArray.Length && !Constant)
+                                    while (k < TMConn.FieldArray.Length && !FieldFound)
                                     {
                                         if (TMConn.FieldArray[k].Name.ToUpper() == Values[j].ToUpper())
                                         {
                                             OutputFields[j].INFieldInd = k;
                                             OutputFields[j].INFieldName = Values[j];
-                                            Constant = true;
+                                            FieldFound = true;
                                             AsFound = true;
                                         }
                                         k++;
@@ -3524,7 +3524,7 @@ namespace NorreLix
             int j = 0;
             int k = 0;
             string TempString = "";
-            bool Constant = false;
+            bool FieldFound = false;
             bool AsFound = false;
             string[] Values;
             try {
@@ -3578,15 +3578,15 @@ namespace NorreLix
                             }
                             if (!AsFound)
                             {
-                                Constant = false;
+                                FieldFound = false;
                                 k = 0;
-                                while (k < TMConn.FieldArray.Length && !Constant)
+                                while (k < TMConn.FieldArray.Length && !FieldFound)
                                 {
                                     if (TMConn.FieldArray[k].Name.ToUpper() == Values[j].ToUpper())
                                     {
                                         OutputFields[j].INFieldInd = k;
                                         OutputFields[j].INFieldName = Values[j];
-                                        Constant = true;
+                                        FieldFound = true;
                                         AsFound = true;
                                     }
                                     k++;
@@ -3675,7 +3675,7 @@ namespace NorreLix
         private bool AreFunctionsOK()
         {
             List<TMStructuredError> TempFunctionPosition = new List<TMStructuredError>();
-            string BatchVariableStrings = "";
+            string BatchVariableType = "";
             // Create a C# code provider
             Microsoft.CSharp.CSharpCodeProvider oCSharpCodePrivoder = new Microsoft.CSharp.CSharpCodeProvider();
             // Create an ICodeComplier from the CSharpCodePrivoder object
@@ -3755,8 +3755,8 @@ namespace NorreLix
                         }
                         if (Command.Command == "_")
                         {
-                            BatchVariableStrings = BatchVariables.VarType(INField.OutFieldName);
-                            switch(BatchVariableStrings)
+                            BatchVariableType = BatchVariables.VarType(INField.OutFieldName);
+                            switch(BatchVariableType)
                             {
                                 case("string"):
                                     Functions = Functions + "         string Temp=\"\";\r\n";
@@ -3829,7 +3829,7 @@ namespace NorreLix
             if (ProceduresOpenBefore) {
                 Functions = Functions + "            }\r\n";
                 CurrentLine++;
-               if (Command.Command == "_" && BatchVariableStrings != "string")
+               if (Command.Command == "_" && BatchVariableType != "string")
                {
                    Functions = Functions + "            return Temp.ToString();\r\n";
                    CurrentLine++;
@@ -4256,13 +4256,13 @@ namespace NorreLix
             bool StringLiteralSection = false;
             char PrevChar = System.Convert.ToChar(" ");
             char FirstChar = System.Convert.ToChar(" ");
-            bool DoubleQuotes = false;
+            bool SingleQuotes = false;
             int i = 0;
             while (i < WhereClause.Length)
             {
                 if (StringLiteralSection)
                 {
-                    if (DoubleQuotes)
+                    if (SingleQuotes)
                     {
                         if ((WhereClauseArray[i] == System.Convert.ToChar(",") || WhereClauseArray[i] == System.Convert.ToChar(" ") || WhereClauseArray[i] == System.Convert.ToChar(")")) && PrevChar == System.Convert.ToChar("'"))
                         {
@@ -4284,7 +4284,7 @@ namespace NorreLix
                         if (PrevChar == System.Convert.ToChar(",") || PrevChar == System.Convert.ToChar(" ") || PrevChar == System.Convert.ToChar("("))
                         {
                             StringLiteralSection = true;
-                            DoubleQuotes = true;
+                            SingleQuotes = true;
                         }
                     }
                     if (WhereClauseArray[i] == System.Convert.ToChar("\""))
@@ -4292,7 +4292,7 @@ namespace NorreLix
                         if (PrevChar == System.Convert.ToChar(",") || PrevChar == System.Convert.ToChar(" ") || PrevChar == System.Convert.ToChar("("))
                         {
                             StringLiteralSection = true;
-                            DoubleQuotes = false;
+                            SingleQuotes = false;
                         }
                     }
                 }
