@@ -91,9 +91,7 @@ namespace NorreLix
             
             try
             {
-                bool temp;
-                temp=ParseQuery(TMQuery);
-                return temp;
+                return ParseQuery(TMQuery);
             }
             catch(Exception ex)
             {
@@ -145,9 +143,8 @@ namespace NorreLix
                 Command.FunctionExists = false;
                 Command.WhereExists = false;
                 Command.Where = "";
-                int TOPLength = 0;
                 Command=FillTMCommandStructure(TMQuery, Command.AllLiterals, Command.AllFunctionsAndProperties, Command.AllLogicalGroups,Command.ErrorsStructures);
-                if (Command.Command.Trim() == "UPDATE" && Command.IsOK) TOPLength=CheckTopAndOffset();
+                if (Command.Command.Trim() == "UPDATE" && Command.IsOK) CheckTopAndOffset();
                 if (Command.IsOK)
                 {
                     CheckFileSection();
@@ -491,7 +488,6 @@ namespace NorreLix
         ///<summary>Checks is the char in functions and properties. This is used by FindAllLogicalGroups.</summary>
         private bool IsInFunctionsAndProperties(int INCharPos)
         {
-            bool Result = false;
             int i = 0;
             int Count = Command.AllFunctionsAndProperties.Count;
             if (Count > 0)
@@ -505,7 +501,7 @@ namespace NorreLix
                     i++;
                 }
             }
-            return Result;
+            return false;
         }
         ///<summary>Checks is the keyword (command component) in the query once and only once. This is used by FillTMCommandStructure.</summary>
         private bool NumberOfOccurrences(string INCommandComponent)
@@ -1247,8 +1243,7 @@ namespace NorreLix
                         {
                             if (TemplateRepository.IsInDirectory(TempStr[1].Trim(), "TMT"))
                             {
-                                string Temp= TemplateRepository.LastFound[2].ToString();
-                                TMConn.LoadXMLProfile(Temp);
+                                TMConn.LoadXMLProfile(TemplateRepository.LastFound[2].ToString());
                                 TMConn.ConnectionString = TempStr[0].Trim();
                                 TMConn.Name = TempStr[0].Trim();
                                 return;
@@ -1301,8 +1296,7 @@ namespace NorreLix
                                 string TempString = DirectoryAssociations.LastFound[4].ToString();
                                 if (TemplateRepository.IsInDirectory(TempString, "TMT"))
                                 {
-                                    string Temp = TemplateRepository.LastFound[2].ToString();
-                                    TMConn.LoadXMLProfile(Temp);
+                                    TMConn.LoadXMLProfile(TemplateRepository.LastFound[2].ToString());
                                     TMConn.ConnectionString = INName.Trim();
                                     TMConn.Name = INName.Trim();
                                     return;
@@ -1324,8 +1318,7 @@ namespace NorreLix
                                 string TempString = DirectoryAssociations.LastFound[4].ToString();
                                 if (TemplateRepository.IsInDirectory(TempString, "TMT"))
                                 {
-                                    string Temp = TemplateRepository.LastFound[2].ToString();
-                                    TMConn.LoadXMLProfile(Temp);
+                                    TMConn.LoadXMLProfile(TemplateRepository.LastFound[2].ToString());
                                     TMConn.ConnectionString = INName.Trim();
                                     TMConn.Name = INName.Trim();
                                     return;
@@ -1350,8 +1343,7 @@ namespace NorreLix
                         string TempString = GlobalAssociations.LastFound[3].ToString();
                         if (TemplateRepository.IsInDirectory(TempString, "TMT"))
                         {
-                            string Temp = TemplateRepository.LastFound[2].ToString();
-                            TMConn.LoadXMLProfile(Temp);
+                            TMConn.LoadXMLProfile(TemplateRepository.LastFound[2].ToString());
                             TMConn.ConnectionString = INName.Trim();
                             TMConn.Name = INName.Trim();
                             return;
@@ -1596,7 +1588,6 @@ namespace NorreLix
         }
         private Encoding ResolveEncodingFromFileName(string INFileName)
         {
-            Encoding TempEncoding=System.Text.Encoding.Default;
             if (INFileName.EndsWith(")") && INFileName.Contains("(") && INFileName.IndexOf("(") + 5 < INFileName.LastIndexOf(")"))
             {
                 string Temp = INFileName.Substring(INFileName.IndexOf("(")).Trim().ToUpper();
@@ -1622,7 +1613,7 @@ namespace NorreLix
                 Command.Errors+=" Connection error - Invalid File Encoding "+Temp1+"\r\n";
                 Command.AddStructuredError(0, "Parser", "Command", Command.FromInd, -1, "TM0001", "Invalid File Encoding " + Temp1);
             }
-            return TempEncoding;
+            return System.Text.Encoding.Default;
         }
         ///<summary>Checks the parameter section. Identifies command and calls the appropriate procedures. This is used from the ParseQuery procedure.</summary>
         private void CheckParameterSection()
@@ -1964,19 +1955,19 @@ namespace NorreLix
                                             Command.AddStructuredError(0, "Parser", "Variable", Command.ParametersInd, -1, "VD0005","String variable definiton "+Values[j]+" invalid. Constant must be in double quotes."+TempString);
                                             break;
                                         case "INT":
-                                            int TI = Int32.Parse(Values[j], System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.CurrentCulture);
+                                            Int32.Parse(Values[j], System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.CurrentCulture);
                                             AsFound = true;
                                             OutputFields[j].Constant = true;
                                             OutputFields[j].Text = Values[j];
                                             break;
                                         case "LONG":
-                                            long TLong = Int64.Parse(Values[j], System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.CurrentCulture);
+                                            Int64.Parse(Values[j], System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.CurrentCulture);
                                             AsFound = true;
                                             OutputFields[j].Constant = true;
                                             OutputFields[j].Text = Values[j];
                                             break;
                                         case "DECIMAL":
-                                            decimal TDecimal = decimal.Parse(Values[j], System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.CurrentCulture);
+                                            decimal.Parse(Values[j], System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.CurrentCulture);
                                             AsFound = true;
                                             OutputFields[j].Constant = true;
                                             OutputFields[j].Text = Values[j];
@@ -2092,7 +2083,7 @@ namespace NorreLix
                         }
                         if (Command.From.ToUpper().Contains(" INTO "))
                         {
-                            Command.IntoInd = Convert.ToInt32((Command.From.ToUpper().IndexOf(" INTO ") + 6));
+                            Command.IntoInd = Command.From.ToUpper().IndexOf(" INTO ") + 6;
                             Command.Into = Command.From.Substring(Command.IntoInd).Trim();
                             Command.From = Command.From.Substring(0, Command.IntoInd - 6);
                             if (Directory.Exists(Command.Into.Trim()))
@@ -2145,7 +2136,7 @@ namespace NorreLix
                         }
                         if (Command.From.ToUpper().Contains(" INTO "))
                         {
-                            Command.IntoInd = Convert.ToInt32((Command.From.ToUpper().IndexOf(" INTO ") + 6));
+                            Command.IntoInd = Command.From.ToUpper().IndexOf(" INTO ") + 6;
                             Command.Into = Command.From.Substring(Command.IntoInd).Trim();
                             Command.From = Command.From.Substring(0, Command.IntoInd - 6);
                             if (Directory.Exists(Command.Into.Trim()))
@@ -2197,7 +2188,7 @@ namespace NorreLix
                         }
                         if (Command.From.ToUpper().Contains(" INTO "))
                         {
-                            Command.IntoInd = Convert.ToInt32((Command.From.ToUpper().IndexOf(" INTO ") + 6));
+                            Command.IntoInd = Command.From.ToUpper().IndexOf(" INTO ") + 6;
                             Command.Into = Command.From.Substring(Command.IntoInd).Trim();
                             Command.From = Command.From.Substring(0, Command.IntoInd - 6);
                                 
@@ -2330,7 +2321,7 @@ namespace NorreLix
                             }
                             if (Command.From.ToUpper().Contains(" INTO "))
                             {
-                                Command.IntoInd = Convert.ToInt32((Command.From.ToUpper().IndexOf(" INTO ") + 6));
+                                Command.IntoInd = Command.From.ToUpper().IndexOf(" INTO ") + 6;
                                 Command.Into = Command.From.Substring(Command.IntoInd).Trim();
                                 Command.From = Command.From.Substring(0, Command.IntoInd - 6);
                             }
@@ -2397,7 +2388,7 @@ namespace NorreLix
                         }
                         if (Command.From.ToUpper().Contains(" INTO "))
                         {
-                            Command.IntoInd = Convert.ToInt32((Command.From.ToUpper().IndexOf(" INTO ") + 6));
+                            Command.IntoInd = Command.From.ToUpper().IndexOf(" INTO ") + 6;
                             Command.Into = Command.From.Substring(Command.IntoInd).Trim();
                             Command.From = Command.From.Substring(0, Command.IntoInd - 6);
                         }
@@ -2525,7 +2516,7 @@ namespace NorreLix
                             //Check for from and insert
                             if (Command.From.ToUpper().Contains(" INTO "))
                             {
-                                Command.IntoInd = Convert.ToInt32((Command.From.ToUpper().IndexOf(" INTO ") + 6));
+                                Command.IntoInd = Command.From.ToUpper().IndexOf(" INTO ") + 6;
                                 Command.Into = Command.From.Substring(Command.IntoInd).Trim();
                                 Command.TMInsertLF.DestinationFileName = Command.Into.Trim();
                                 Command.From = Command.From.Substring(0, Command.IntoInd - 6);
@@ -2709,7 +2700,7 @@ namespace NorreLix
                     {
                         Field = "";
                         Values = SplitParameters(i);
-                        if (Values.Length == 1 && Values[0].ToString() == "*")
+                        if (Values.Length == 1 && Values[0] == "*")
                         {
                             OutputFields = new TMOutput[TMConn.FieldArray.Length];
                             j = 0;
@@ -3240,12 +3231,11 @@ namespace NorreLix
         ///<summary> Checks if the parameter is constant. This is used by a few procedures.</summary>
         private bool IsConstant(string INString, char INQuote)
         {
-            bool Result = false;
             bool SingleQuotes = false; 
             int i=0;
             char[] TempString=INString.ToCharArray();
             char PrevChar = ' ';
-            if (INString.Length < 2 || TempString[0] != INQuote) return Result;
+            if (INString.Length < 2 || TempString[0] != INQuote) return false;
             while (i < TempString.Length)
             {
                 if (i == 0) SingleQuotes = true;
@@ -3256,7 +3246,7 @@ namespace NorreLix
                 PrevChar = TempString[i];
                 i++;
             }
-            return Result;
+            return false;
         }
         ///<summary>Splits the parameters by com. If com is in double quotes it does not split. This is used by a few procedures.</summary>
         private string[] SplitParameters(int Offset)
@@ -4049,7 +4039,7 @@ namespace NorreLix
                     CSCode = CSCode + "         FileInfo _IntoFile = null;\r\n";
                     CSCode = CSCode + "         if (INIntoFile != String.Empty)\r\n";
                     CSCode = CSCode + "           _IntoFile = new FileInfo(INIntoFile);\r\n";
-                    CSCode = CSCode + "         if(" + CommandParsed.Where.ToString() + ")\r\n";
+                    CSCode = CSCode + "         if(" + CommandParsed.Where + ")\r\n";
                     CSCode = CSCode + "                 Result = true;\r\n";
                     CSCode = CSCode + "         else\r\n";
                     CSCode = CSCode + "                 Result = false;\r\n";
@@ -4114,7 +4104,7 @@ namespace NorreLix
                         CSCode = CSCode + "         if (INIntoFile != String.Empty)\r\n";
                         CSCode = CSCode + "           _IntoFile = new FileInfo(INIntoFile);\r\n";
                     }
-                    CSCode = CSCode + "         if(" + CommandParsed.Where.ToString() + ")\r\n";
+                    CSCode = CSCode + "         if(" + CommandParsed.Where + ")\r\n";
                     CSCode = CSCode + "                 Result = true;\r\n";
                     CSCode = CSCode + "         else\r\n";
                     CSCode = CSCode + "                 Result = false;\r\n";
