@@ -74,7 +74,7 @@ namespace NorreLix
         public object Wo;
         public MethodInfo WhereClauseMethod;
         // Parameters passed to the Where Clause.
-        private object[] strInstring;
+        private object[] WhereParameters;
 
         // Partial read settings.
         private bool boolPartialRead = false;
@@ -179,11 +179,11 @@ namespace NorreLix
                         {
                             CompileWhereClause(INStatement);
                         }
-                        else strInstring = new object[Assembly.LoadFrom(strDLLFolderPath.Trim() + INStatement.CommandParsed.WhereClauseDLLName).GetType("TMQLWhereClassLibrary.Where").GetMethod("Execute").GetParameters().Length];
+                        else WhereParameters = new object[Assembly.LoadFrom(strDLLFolderPath.Trim() + INStatement.CommandParsed.WhereClauseDLLName).GetType("TMQLWhereClassLibrary.Where").GetMethod("Execute").GetParameters().Length];
                         // The WHERE DLL is registered with the parameter count taken from
-                        // strInstring. CompileWhereClause sizes strInstring, so when it runs, it
+                        // WhereParameters. CompileWhereClause sizes WhereParameters, so when it runs, it
                         // must run before this line; a DLL already built gives its own count.
-                        if (!WSActiveDLLs.Exists(strDLLFolderPath.Trim() + INStatement.CommandParsed.WhereClauseDLLName)) WSActiveDLLs.LoadSingle(strDLLFolderPath.Trim() + INStatement.CommandParsed.WhereClauseDLLName, strInstring.Length);
+                        if (!WSActiveDLLs.Exists(strDLLFolderPath.Trim() + INStatement.CommandParsed.WhereClauseDLLName)) WSActiveDLLs.LoadSingle(strDLLFolderPath.Trim() + INStatement.CommandParsed.WhereClauseDLLName, WhereParameters.Length);
                     }
                     if ((INStatementExt != null) && (INStatementExt.CommandParsed.FunctionExists))
                     {
@@ -199,8 +199,8 @@ namespace NorreLix
                         {
                             CompileWhereClause(INStatementExt);
                         }
-                        else strInstring = new object[Assembly.LoadFrom(strDLLFolderPath.Trim() + INStatementExt.CommandParsed.WhereClauseDLLName).GetType("TMQLWhereClassLibrary.Where").GetMethod("Execute").GetParameters().Length];
-                        if (!WSActiveDLLs.Exists(strDLLFolderPath.Trim() + INStatementExt.CommandParsed.WhereClauseDLLName)) WSActiveDLLs.LoadSingle(strDLLFolderPath.Trim() + INStatementExt.CommandParsed.WhereClauseDLLName, strInstring.Length);
+                        else WhereParameters = new object[Assembly.LoadFrom(strDLLFolderPath.Trim() + INStatementExt.CommandParsed.WhereClauseDLLName).GetType("TMQLWhereClassLibrary.Where").GetMethod("Execute").GetParameters().Length];
+                        if (!WSActiveDLLs.Exists(strDLLFolderPath.Trim() + INStatementExt.CommandParsed.WhereClauseDLLName)) WSActiveDLLs.LoadSingle(strDLLFolderPath.Trim() + INStatementExt.CommandParsed.WhereClauseDLLName, WhereParameters.Length);
                     }
                 }
                 // The folder path is replaced only after the DLL checks above, so those checks and
@@ -221,7 +221,7 @@ namespace NorreLix
                 }
                 else TMQLStatement = INStatement;
 
-                // WHERE is prepared before functions, so strInstring is already sized when the
+                // WHERE is prepared before functions, so WhereParameters is already sized when the
                 // functions are prepared and executed.
                 if (TMQLStatement.CommandParsed.WhereExists) PrepareWhereClause(TMQLStatement, false);
                 if (TMQLStatement.CommandParsed.FunctionExists) PrepareFunctions(TMQLStatement, false);
@@ -1804,23 +1804,23 @@ namespace NorreLix
         // Insert of a single record or, if extended, of records read from the source file into the destination file.
         private void ExecuteInsert(bool IsExtended)
         {
-            int ii;
-            int[] iii;
+            int vVarIndex;
+            int[] vCounters;
             int i;
             try
             {
                 if (!IsExtended)
                 {
-                    ii = -1;
+                    vVarIndex = -1;
                     tmeStatistics.StartTime = System.DateTime.Now;
                     TMQLStatement.Connection.Open(false);
                     foreach (TMOutput vTMO in TMQLStatement.Output)
                     {
-                        ii = -1;
+                        vVarIndex = -1;
                         // A value starting with "_" is treated as a batch variable name. If no
                         // variable has that name, the literal text is inserted.
-                        if (vTMO.Text.StartsWith("_")) ii = TMQLStatement.BatchVariables.VariableIndex(vTMO.Text);
-                        if (ii > -1) TMQLStatement.Connection.FieldArray[vTMO.Index].Text = TMQLStatement.BatchVariables.Variables[ii].Value;
+                        if (vTMO.Text.StartsWith("_")) vVarIndex = TMQLStatement.BatchVariables.VariableIndex(vTMO.Text);
+                        if (vVarIndex > -1) TMQLStatement.Connection.FieldArray[vTMO.Index].Text = TMQLStatement.BatchVariables.Variables[vVarIndex].Value;
                         else TMQLStatement.Connection.FieldArray[vTMO.Index].Text = vTMO.Text;
                     }
                     TMQLStatement.Connection.WriteLineParsed();
@@ -1905,13 +1905,13 @@ namespace NorreLix
                     {
                         i = 0;
                         int c = 0;
-                        foreach (TMInMemoryProcessing.InMemoryComponent sir in TMQLStatementExt.InMemoryProcess.InMemoryComponents)
+                        foreach (TMInMemoryProcessing.InMemoryComponent vComponent in TMQLStatementExt.InMemoryProcess.InMemoryComponents)
                         {
                             // Each in-memory component stores a copy of its first 10 counters, so
                             // the statistics do not change when the component changes later.
-                            iii = new int[10];
-                            for (c = 0; c < 10; c++) iii[c] = sir.Counters[c];
-                            tmeStatistics.ListOfCounters.Add(iii);
+                            vCounters = new int[10];
+                            for (c = 0; c < 10; c++) vCounters[c] = vComponent.Counters[c];
+                            tmeStatistics.ListOfCounters.Add(vCounters);
                             i++;
                         }
                     }
@@ -2381,7 +2381,7 @@ namespace NorreLix
                             if (!z.IsDynamic && z.Location != "") cp.ReferencedAssemblies.Add(z.Location);
                         }
                         // Where clause, FROM file and INTO file.
-                        strInstring = new object[3];
+                        WhereParameters = new object[3];
                         src = INStatement.CommandParsed.WhereClauseC;
 
                         compres = compiler.CompileAssemblyFromSource(cp, src);
@@ -2475,7 +2475,7 @@ namespace NorreLix
                             wc++;
                             wc = wc + 2;
                         }
-                        strInstring = new object[wc + 1];
+                        WhereParameters = new object[wc + 1];
 
                         src = INStatement.CommandParsed.WhereClauseC;
 
@@ -2551,7 +2551,7 @@ namespace NorreLix
                             if (!z.IsDynamic && z.Location != "") cp.ReferencedAssemblies.Add(z.Location);
                         }
                         // 3 is for Where Clause, FromFile and IntoFile.
-                        strInstring = new object[3];
+                        WhereParameters = new object[3];
                         string tmfsrc = INStatement.CommandParsed.WhereClauseC;
                         compres = compiler.CompileAssemblyFromSource(cp, tmfsrc);
                         if (compres.Errors.HasErrors)
@@ -2620,7 +2620,7 @@ namespace NorreLix
                             wc++;
                             wc = wc + 2;
                         }
-                        strInstring = new object[wc + 1];
+                        WhereParameters = new object[wc + 1];
                         string src = INStatement.CommandParsed.WhereClauseC;
                         compres = compiler1.CompileAssemblyFromSource(cp1, src);
 
@@ -2678,7 +2678,7 @@ namespace NorreLix
             // When DLLs are kept loaded, the argument array is sized from the count registered
             // with WSActiveDLLs, because PrepareWhereClause did not run. Once set, it is reused
             // for every record.
-            if ((TMQLStatement.KeepDLLs) && (strInstring == null)) strInstring = new object[WSActiveDLLs.NoParameters(strDLLFolderPath.Trim() + TMQLStatement.CommandParsed.WhereClauseDLLName)];
+            if ((TMQLStatement.KeepDLLs) && (WhereParameters == null)) WhereParameters = new object[WSActiveDLLs.NoParameters(strDLLFolderPath.Trim() + TMQLStatement.CommandParsed.WhereClauseDLLName)];
             int i;
             switch (TMQLStatement.CommandParsed.Command)
             {
@@ -2686,17 +2686,17 @@ namespace NorreLix
                     // TMFILE always passes exactly three values. For SPLIT and JOIN these are the
                     // per-component file names set before each call, not the statement's FROM and
                     // INTO.
-                    strInstring[0] = TMQLStatement.CommandParsed.Where.ToString();
+                    WhereParameters[0] = TMQLStatement.CommandParsed.Where.ToString();
                     if (TMFileIsSplitJoin)
                     {
-                        strInstring[1] = TMFileJoinWildcardFromFile;
-                        strInstring[2] = TMFileJoinWildcardIntoFile;
+                        WhereParameters[1] = TMFileJoinWildcardFromFile;
+                        WhereParameters[2] = TMFileJoinWildcardIntoFile;
                     }
                     else
                     {
-                        strInstring[1] = TMQLStatement.CommandParsed.From;
-                        if (TMQLStatement.CommandParsed.Into != null) strInstring[2] = TMQLStatement.CommandParsed.Into;
-                        else strInstring[2] = "";
+                        WhereParameters[1] = TMQLStatement.CommandParsed.From;
+                        if (TMQLStatement.CommandParsed.Into != null) WhereParameters[2] = TMQLStatement.CommandParsed.Into;
+                        else WhereParameters[2] = "";
                     }
                     break;
                 default:
@@ -2705,7 +2705,7 @@ namespace NorreLix
                     // _RowID, then the FROM and INTO file names. This order must match the
                     // parameters of the generated Execute method and the size set in
                     // PrepareWhereClause and CompileWhereClause.
-                    strInstring[0] = TMQLStatement.CommandParsed.Where.ToString();
+                    WhereParameters[0] = TMQLStatement.CommandParsed.Where.ToString();
                     i = 1;
                     if (TMQLStatement.Connection.FieldArray != null)
                     {
@@ -2713,29 +2713,29 @@ namespace NorreLix
                         {
                             if (el.Name.Length > 0)
                             {
-                                strInstring[i] = el.Text;
+                                WhereParameters[i] = el.Text;
                                 i++;
                             }
-                            strInstring[i] = el.Text;
+                            WhereParameters[i] = el.Text;
                             i++;
                         }
                         // _RowID
-                        strInstring[i] = Statistics.LinesScanned.ToString();
+                        WhereParameters[i] = Statistics.LinesScanned.ToString();
                         i++;
                         // The extended order puts the connection string in the INTO slot and
                         // leaves FROM empty. It must stay in step with ExecuteFunction.
                         if (TMQLStatement.CommandParsed.IsExtended)
                         {
-                            strInstring[i] = "";
+                            WhereParameters[i] = "";
                             i++;
-                            strInstring[i] = TMQLStatement.Connection.ConnectionString;
+                            WhereParameters[i] = TMQLStatement.Connection.ConnectionString;
                             i++;
                         }
                         else
                         {
-                            strInstring[i] = TMQLStatement.Connection.ConnectionString;
+                            WhereParameters[i] = TMQLStatement.Connection.ConnectionString;
                             i++;
-                            strInstring[i] = "";
+                            WhereParameters[i] = "";
                             i++;
                         }
                     }
@@ -2743,10 +2743,10 @@ namespace NorreLix
             }
             if (TMQLStatement.KeepDLLs)
             {
-                if (Convert.ToBoolean(WSActiveDLLs.ExecuteWhereClause(strDLLFolderPath + TMQLStatement.CommandParsed.WhereClauseDLLName, strInstring))) return true;
+                if (Convert.ToBoolean(WSActiveDLLs.ExecuteWhereClause(strDLLFolderPath + TMQLStatement.CommandParsed.WhereClauseDLLName, WhereParameters))) return true;
                 return false;
             }
-            if (Convert.ToBoolean(WhereClauseMethod.Invoke(Wo, strInstring))) return true;
+            if (Convert.ToBoolean(WhereClauseMethod.Invoke(Wo, WhereParameters))) return true;
             return false;
         }
 
@@ -2883,8 +2883,8 @@ namespace NorreLix
             // ExecuteWhere, then _RowID and two file names. With no FieldArray, fields is -3, so
             // the array has exactly 1 slot and holds only the index. Example: 3 fields, 2 named,
             // gives 5 + 4 = 9 slots.
-            object[] _objInstance = new object[fields + 4];
-            _objInstance[0] = INFunctionIndex.ToString();
+            object[] FunctionParameters = new object[fields + 4];
+            FunctionParameters[0] = INFunctionIndex.ToString();
             params1 = 1;
             if (TMQLStatement.Connection.FieldArray != null)
             {
@@ -2892,38 +2892,38 @@ namespace NorreLix
                 {
                     if (el.Name.Length > 0)
                     {
-                        _objInstance[params1] = el.Text;
+                        FunctionParameters[params1] = el.Text;
                         params1++;
                     }
-                    _objInstance[params1] = el.Text;
+                    FunctionParameters[params1] = el.Text;
                     params1++;
                 }
-                _objInstance[params1] = this.Statistics.LinesScanned.ToString();
+                FunctionParameters[params1] = this.Statistics.LinesScanned.ToString();
                 params1++;
                 // For an extended statement the FROM slot stays empty and the connection string
                 // goes into the INTO slot. For the other commands it goes into the FROM slot. This
                 // matches ExecuteWhere.
                 if (TMQLStatement.CommandParsed.IsExtended)
                 {
-                    _objInstance[params1] = "";
+                    FunctionParameters[params1] = "";
                     params1++;
-                    _objInstance[params1] = TMQLStatement.Connection.ConnectionString;
+                    FunctionParameters[params1] = TMQLStatement.Connection.ConnectionString;
                     params1++;
                 }
                 else
                 {
-                    _objInstance[params1] = TMQLStatement.Connection.ConnectionString;
+                    FunctionParameters[params1] = TMQLStatement.Connection.ConnectionString;
                     params1++;
-                    _objInstance[params1] = "";
+                    FunctionParameters[params1] = "";
                     params1++;
                 }
             }
             object _obj;
             if (TMQLStatement.KeepDLLs)
             {
-                _obj = WSActiveDLLs.ExecuteFunction(strDLLFolderPath + TMQLStatement.CommandParsed.FunctionDLLName, _objInstance);
+                _obj = WSActiveDLLs.ExecuteFunction(strDLLFolderPath + TMQLStatement.CommandParsed.FunctionDLLName, FunctionParameters);
             }
-            else _obj = FunctionsMethod.Invoke(Fo, _objInstance);
+            else _obj = FunctionsMethod.Invoke(Fo, FunctionParameters);
             // The result is always converted to text. A null result from the generated method
             // throws here.
             return _obj.ToString();
@@ -3022,7 +3022,7 @@ namespace NorreLix
                 quotext = 1;
             }
 
-            int Mo = Line.Length - 1;
+            int LastIndex = Line.Length - 1;
             try
             {
                 while (!endLine)
@@ -3083,7 +3083,7 @@ namespace NorreLix
                                     empty = true;
                                 else
                                 {
-                                    if (Mo > n)
+                                    if (LastIndex > n)
                                     {
                                         if (Line[n] == quote)
                                         {
@@ -3107,7 +3107,7 @@ namespace NorreLix
                         }
                     }
                     // The scan stops at the end of the line, or at an embedded line feed.
-                    if ((n > Mo) || !((n + 1 <= Mo) || (en == true))) endLine = true;
+                    if ((n > LastIndex) || !((n + 1 <= LastIndex) || (en == true))) endLine = true;
                     else
                     {
                         if (Line[n] == Convert.ToChar("\n")) { endLine = true; }
