@@ -214,9 +214,8 @@ namespace NorreLix
                 // command value.
                 if (INStatement.CommandParsed.IsExtended)
                 {
-                    Boolean b = false;
                     TMQLStatementExt = INStatement;
-                    if (INStatementExt == null) b = TMQLStatement.ParseQuery(INStatement.CommandParsed.Value.Trim());
+                    if (INStatementExt == null) TMQLStatement.ParseQuery(INStatement.CommandParsed.Value.Trim());
                     else TMQLStatement = INStatementExt;
                 }
                 else TMQLStatement = INStatement;
@@ -324,7 +323,6 @@ namespace NorreLix
                 }
                 else
                 {
-                    StringBuilder vt1 = new StringBuilder();
                     tmeStatistics.StartTime = System.DateTime.Now;
                     TMQLStatement.Connection.Open(true);
                     tmeStatistics.TotalBytes = TMQLStatement.Connection.TotalSizeInBytes;
@@ -373,7 +371,6 @@ namespace NorreLix
                                 tmeStatistics.LinesProcessed++;
                                 foreach (TMOutput vTMO in TMQLStatement.Output)
                                 {
-                                    vt1.Length = 0;
                                     if (vTMO.Constant)
                                     {
                                         if (!vAggregate) AddToTempVariables(vTMO.OutFieldName, TMQLStatement.CommandParsed.Command, vTMO.Text);
@@ -533,7 +530,6 @@ namespace NorreLix
             try
             {
                 FileInfo infl = null;
-                FileInfo outfl = null;
                 TMConnection outtmic = null;
                 // JOIN and SPLIT evaluate WHERE once per component file. Other file operations
                 // evaluate it once, and they do nothing at all when it is false.
@@ -580,7 +576,6 @@ namespace NorreLix
                             outtmic = new TMConnection(inTMC);
                             outtmic.ConnectionString = TMQLStatement.CommandParsed.Into.Trim();
 
-                            outfl = new FileInfo(TMQLStatement.CommandParsed.Into.Trim());
                             outTMC = Path.ChangeExtension(TMQLStatement.CommandParsed.Into.Trim(), ".tmc");
                             outtmic.Name = outTMC;
 
@@ -605,7 +600,6 @@ namespace NorreLix
                             outtmic = new TMConnection(inTMC);
                             outtmic.ConnectionString = TMQLStatement.CommandParsed.Into.Trim();
 
-                            outfl = new FileInfo(TMQLStatement.CommandParsed.Into.Trim());
                             outTMC = Path.ChangeExtension(TMQLStatement.CommandParsed.Into.Trim(), ".tmc");
                             outtmic.Name = outTMC;
 
@@ -645,7 +639,6 @@ namespace NorreLix
                                 outtmic = new TMConnection(inTMC);
                                 outtmic.ConnectionString = TMQLStatement.CommandParsed.Into.Trim();
 
-                                outfl = new FileInfo(TMQLStatement.CommandParsed.Into.Trim());
                                 outTMC = Path.ChangeExtension(TMQLStatement.CommandParsed.Into.Trim(), ".tmc");
                                 outtmic.Name = outTMC;
 
@@ -1529,7 +1522,6 @@ namespace NorreLix
 
                 TMQLStatement.Connection.Open(true);
                 tmeStatistics.TotalBytes = TMQLStatement.Connection.TotalSizeInBytes;
-                String name = "";
                 tmeStatistics.LinesScanned = 0;
                 tmeStatistics.LinesInvalid = 0;
 
@@ -1564,8 +1556,6 @@ namespace NorreLix
                         values.Clear();
                         foreach (TMOutput vTMO in TMQLStatement.Output)
                         {
-                            if (vTMO.INFieldName.Trim().Length > 0) name = vTMO.INFieldName;
-                            else name = "FIELD" + i.ToString();
                             if (vTMO.Constant) values.Add(vTMO.Text);
                             else
                             {
@@ -1934,7 +1924,6 @@ namespace NorreLix
         {
             TempHSplit = new TMHSplitTemp(TMQLStatement);
             List<String> values;
-            String name;
             int i;
             StreamWriter wr1;
             try
@@ -1942,7 +1931,6 @@ namespace NorreLix
                 // A missing input file ends the split quietly, with no result components.
                 if (!File.Exists(TMQLStatement.Connection.ConnectionString)) return;
                 values = new List<string>();
-                name = "";
                 i = 0;
                 tmeStatistics.StartTime = System.DateTime.Now;
                 TMQLStatement.Connection.Open(true);
@@ -1986,8 +1974,6 @@ namespace NorreLix
                         values.Clear();
                         foreach (TMOutput vTMO in TMQLStatement.Output)
                         {
-                            if (vTMO.INFieldName.Trim().Length > 0) name = vTMO.INFieldName;
-                            else name = "FIELD" + i.ToString();
                             if (vTMO.Constant) values.Add(vTMO.Text);
                             else
                             {
@@ -2686,7 +2672,7 @@ namespace NorreLix
                     // TMFILE always passes exactly three values. For SPLIT and JOIN these are the
                     // per-component file names set before each call, not the statement's FROM and
                     // INTO.
-                    WhereParameters[0] = TMQLStatement.CommandParsed.Where.ToString();
+                    WhereParameters[0] = TMQLStatement.CommandParsed.Where;
                     if (TMFileIsSplitJoin)
                     {
                         WhereParameters[1] = TMFileJoinWildcardFromFile;
@@ -2705,7 +2691,7 @@ namespace NorreLix
                     // _RowID, then the FROM and INTO file names. This order must match the
                     // parameters of the generated Execute method and the size set in
                     // PrepareWhereClause and CompileWhereClause.
-                    WhereParameters[0] = TMQLStatement.CommandParsed.Where.ToString();
+                    WhereParameters[0] = TMQLStatement.CommandParsed.Where;
                     i = 1;
                     if (TMQLStatement.Connection.FieldArray != null)
                     {
