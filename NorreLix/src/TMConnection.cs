@@ -582,7 +582,7 @@ namespace NorreLix
             bool boolSQLServer = false;
             XmlDocument doc = new XmlDocument();
             XmlNode child;
-            XmlNode greatgrandchild;
+            XmlNode basetyperoot;
             int Index;
 
             try
@@ -695,9 +695,9 @@ namespace NorreLix
 
                                             docBaseType = new XmlDocument();
                                             docBaseType.Load("BaseTypes.xml");
-                                            greatgrandchild = docBaseType.ChildNodes[1];
+                                            basetyperoot = docBaseType.ChildNodes[1];
                                             string BaseTypeKeep = "";
-                                            foreach (XmlNode basetypenode in greatgrandchild.ChildNodes)
+                                            foreach (XmlNode basetypenode in basetyperoot.ChildNodes)
                                             {
                                                 if (basetypenode.Attributes[0].Value == fieldchild.InnerXml) BaseTypeKeep = basetypenode.InnerXml;
                                             }
@@ -769,7 +769,7 @@ namespace NorreLix
             bool boolSQLServer = false;
             XmlDocument doc = new XmlDocument();
             XmlNode child;
-            XmlNode greatgrandchild;
+            XmlNode basetyperoot;
             int Index;
 
             try
@@ -881,9 +881,9 @@ namespace NorreLix
 
                                             docBaseType = new XmlDocument();
                                             docBaseType.Load("BaseTypes.xml");
-                                            greatgrandchild = docBaseType.ChildNodes[1];
+                                            basetyperoot = docBaseType.ChildNodes[1];
                                             string BaseTypeKeep = "";
-                                            foreach (XmlNode basetypenode in greatgrandchild.ChildNodes)
+                                            foreach (XmlNode basetypenode in basetyperoot.ChildNodes)
                                             {
                                                 if (basetypenode.Attributes[0].Value == fieldchild.InnerText) BaseTypeKeep = basetypenode.InnerXml;
                                             }
@@ -2452,9 +2452,9 @@ namespace NorreLix
             {
                 if (sr != null) sr.Close();
                 if (stwr != null) stwr.Close();
-                ApplicationException EncryptErr = new ApplicationException("Load Fields From File:" + err.Message);
-                EncryptErr.Source = "System";
-                throw EncryptErr;
+                ApplicationException DecryptErr = new ApplicationException("Load Fields From File:" + err.Message);
+                DecryptErr.Source = "System";
+                throw DecryptErr;
             }
 
         }
@@ -2493,9 +2493,9 @@ namespace NorreLix
             {
                 if (sr != null) sr.Close();
                 if (stwr != null) stwr.Close();
-                ApplicationException EncryptErr = new ApplicationException("Load Fields From File:" + err.Message);
-                EncryptErr.Source = "System";
-                throw EncryptErr;
+                ApplicationException DecryptErr = new ApplicationException("Load Fields From File:" + err.Message);
+                DecryptErr.Source = "System";
+                throw DecryptErr;
             }
 
         }
@@ -2558,7 +2558,7 @@ namespace NorreLix
             char Quote = Convert.ToChar("\"");
             if (INQuote == Convert.ToChar("'")) Quote = Convert.ToChar("'");
 
-            bool boolNoQuote = false;
+            bool boolInQuote = false;
 
             char[] chrArr = INLine.ToCharArray();
 
@@ -2567,17 +2567,17 @@ namespace NorreLix
             int iStatus = 0;
             while (i < chrArr.Length)
             {
-                if (!boolNoQuote)
+                if (!boolInQuote)
                 {
                     if (i > 0)
                     {
                         if ((chrArr[i] == Quote) && (chrArr[i - 1] == INDelimiter))
-                            boolNoQuote = true;
+                            boolInQuote = true;
                     }
                     else
                     {
                         if (chrArr[i] == Quote)
-                            boolNoQuote = true;
+                            boolInQuote = true;
                     }
                     iStatus = 1;
                 }
@@ -2593,19 +2593,19 @@ namespace NorreLix
                         if (i < chrArr.Length - 1)
                         {
                             if ((chrArr[i] == Quote) && (chrArr[i + 1] == INDelimiter))
-                                boolNoQuote = false;
+                                boolInQuote = false;
                         }
                         else
                         {
                             if (chrArr[i] == Quote)
-                                boolNoQuote = false;
+                                boolInQuote = false;
                         }
 
                     }
                 }
                 i++;
             }
-            return !boolNoQuote;
+            return !boolInQuote;
         }
 #endregion
 
