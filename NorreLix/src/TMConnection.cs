@@ -658,7 +658,7 @@ namespace NorreLix
                             {
 
                                 FieldArray[Index] = new TMField();
-                                FieldArray[Index].Name = grandchildren.Attributes[0].Value.ToString();
+                                FieldArray[Index].Name = grandchildren.Attributes[0].Value;
                                 foreach (XmlNode fieldchild in grandchildren.ChildNodes)
                                 {
                                     switch (fieldchild.Name.ToUpper())
@@ -844,7 +844,7 @@ namespace NorreLix
                             {
 
                                 FieldArray[Index] = new TMField();
-                                FieldArray[Index].Name = grandchildren.Attributes[0].Value.ToString();
+                                FieldArray[Index].Name = grandchildren.Attributes[0].Value;
                                 foreach (XmlNode fieldchild in grandchildren.ChildNodes)
                                 {
                                     switch (fieldchild.Name.ToUpper())
@@ -1048,7 +1048,7 @@ namespace NorreLix
             Stream s = new MemoryStream();
             doc.Save(s);
 
-            long streampos = s.Seek(0, SeekOrigin.Begin);
+            s.Seek(0, SeekOrigin.Begin);
             StreamReader stReader = new StreamReader(s);
             string myXMLString = stReader.ReadToEnd();
 
@@ -1094,8 +1094,6 @@ namespace NorreLix
         {
             try
             {
-                //create an xml memory stream
-                MemoryStream stream = new MemoryStream();
                 StringBuilder strBuilder = new StringBuilder();
                 string cnString;
 
@@ -1107,7 +1105,7 @@ namespace NorreLix
                 {
                     txtDescription = txtDescription.Replace(">", "");
                     txtDescription = txtDescription.Replace("<", "");
-                    strBuilder.Append("<Description>" + TextToXML(txtDescription.Trim()).ToString() + "</Description>");
+                    strBuilder.Append("<Description>" + TextToXML(txtDescription.Trim()) + "</Description>");
                 }
                 strBuilder.Append("<Type>" + strType.Trim() + "</Type>");
                 if (strType.Trim().ToUpper() == "DELIMITED")
@@ -1717,7 +1715,6 @@ namespace NorreLix
 
                             if (SQLCreateTable)
                             {
-                                sb = new StringBuilder();
                                 sb = CreateSQLDDL();
                                 command = new SqlCommand(sb.ToString(), SQLConn);
                                 command.CommandTimeout = 3600;
@@ -2127,8 +2124,8 @@ namespace NorreLix
                     TMField myFld = new TMField();
                     if (NamesInLine)
                     {
-                        if (ParsedFields[Index].ToString() != string.Empty)
-                            FieldName = ParsedFields[Index].ToString();
+                        if (ParsedFields[Index] != string.Empty)
+                            FieldName = ParsedFields[Index];
                         else
                             FieldName = "FIELD" + Index.ToString();
                     }
@@ -2208,13 +2205,11 @@ namespace NorreLix
         {
             int i = 0;
             bool boolDone = false;
-            string retval = "";
 
             while (!boolDone && i < FieldArray.Length)
             {
                 if (FieldArray[i].Name == FieldName)
                 {
-                    retval = FieldArray[i].Text;
                     return true;
                 }
                 i++;
@@ -2234,7 +2229,7 @@ namespace NorreLix
 
             foreach (TMField field in FieldArray)
             {
-                myLength = Convert.ToInt32(field.Length);
+                myLength = field.Length;
                 end = start + myLength - 1;
                 field.Start = start;
                 field.End = end;

@@ -175,8 +175,7 @@ namespace NorreLix
 			}
 			set
 			{
-				string tempQuote=value;
-				switch (tempQuote.ToUpper())
+				switch (value.ToUpper())
 				{
 					case  "NONE":
 					this.charQuote=Convert.ToChar(" ");

@@ -188,7 +188,7 @@ namespace NorreLix
 							if (WFxnSub.Name.ToUpper()=="FIELD")
 							{
 								INFieldArray[n]=new TMapField();
-								INFieldArray[n].Name=WFxnSub.Attributes[0].Value.ToString();
+								INFieldArray[n].Name=WFxnSub.Attributes[0].Value;
 								
 								foreach( XmlNode WFxnSub2 in WFxnSub.ChildNodes)
 								{
@@ -225,7 +225,7 @@ namespace NorreLix
 							if (WFxnSub.Name.ToUpper()=="FIELD")
 							{
 								OUTFieldArray[n]=new TMapField();
-								OUTFieldArray[n].Name=WFxnSub.Attributes[0].Value.ToString();
+								OUTFieldArray[n].Name=WFxnSub.Attributes[0].Value;
 								
 								foreach( XmlNode WFxnSub2 in WFxnSub.ChildNodes)
 								{
