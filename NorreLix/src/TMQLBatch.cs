@@ -1351,7 +1351,6 @@ namespace NorreLix
 
                 }
             }
-            Exception e;
             //First Backup Destination file
             foreach (TMQLBackupRestoreElement TMQLBRE in BackupElements)
             {
@@ -1380,8 +1379,7 @@ namespace NorreLix
                 }
                 catch (Exception ex1)
                 {
-                    e = ex1;
-                    ex = new ApplicationException("File " + TMQLBRE.Destination + " backup failed." + e.Message);
+                    ex = new ApplicationException("File " + TMQLBRE.Destination + " backup failed." + ex1.Message);
                     ex.Source = "System";
                     throw ex;
 
@@ -1412,8 +1410,7 @@ namespace NorreLix
                     }
                     catch (Exception ex1)
                     {
-                        e = ex1;
-                        ex = new ApplicationException("File " + TMQLBRE.Destination + " backup failed." + e.Message);
+                        ex = new ApplicationException("File " + TMQLBRE.Destination + " backup failed." + ex1.Message);
                         ex.Source = "System";
                         throw ex;
 
@@ -1503,7 +1500,6 @@ namespace NorreLix
         /// </summary>
         private void BackupSingleElement(TMQLBackupRestoreElement TMQLBRE)
         {
-            Exception e;
             ApplicationException ex;
             try
             {
@@ -1527,8 +1523,7 @@ namespace NorreLix
             }
             catch (Exception ex1)
             {
-                e = ex1;
-                ex = new ApplicationException("File " + TMQLBRE.Destination + " backup failed." + e.Message);
+                ex = new ApplicationException("File " + TMQLBRE.Destination + " backup failed." + ex1.Message);
                 ex.Source = "System";
                 throw ex;
 
@@ -1559,8 +1554,7 @@ namespace NorreLix
                 }
                 catch (Exception ex1)
                 {
-                    e = ex1;
-                    ex = new ApplicationException("File " + TMQLBRE.Destination + " backup failed." + e.Message);
+                    ex = new ApplicationException("File " + TMQLBRE.Destination + " backup failed." + ex1.Message);
                     ex.Source = "System";
                     throw ex;
 
@@ -1580,7 +1574,6 @@ namespace NorreLix
         public void Restore()
         {
             if (BackupElements.Count == 0) return;
-            Exception e;
             ApplicationException ex;
             foreach (TMQLBackupRestoreElement TMQLBRE in BackupElements)
             {
@@ -1604,8 +1597,7 @@ namespace NorreLix
                 }
                 catch (Exception ex1)
                 {
-                    e = ex1;
-                    ex = new ApplicationException("Restore file " + TMQLBRE.Destination + " failed." + e.Message);
+                    ex = new ApplicationException("Restore file " + TMQLBRE.Destination + " failed." + ex1.Message);
                     ex.Source = "System";
                     throw ex;
 
@@ -1632,8 +1624,7 @@ namespace NorreLix
                     }
                     catch (Exception ex1)
                     {
-                        e = ex1;
-                        ex = new ApplicationException("Backup file " + TMQLBRE.Destination + " failed." + e.Message);
+                        ex = new ApplicationException("Backup file " + TMQLBRE.Destination + " failed." + ex1.Message);
                         ex.Source = "System";
                         throw ex;
                     }
@@ -1702,7 +1693,7 @@ namespace NorreLix
                         }
                         //Backup Query and Extended Query is bTransactional
                         if (bTransactional) {
-                            if (TMQLStatement.CommandParsed.IsExtended) Backup(TMQLStatement, TMQLStatementExt); else Backup(TMQLStatement, (TMQLParser)null);
+                            if (TMQLStatement.CommandParsed.IsExtended) Backup(TMQLStatement, TMQLStatementExt); else Backup(TMQLStatement, null);
                         }
                     }
                     else { TMQLStatement = OneCommand.ParsedStatament; TMQLStatementExt = TMQLStatement.CommandParsed.IsExtended ? OneCommand.ParsedStatamentExtended : null; }

@@ -56,7 +56,7 @@ namespace NorreLix
 		/// </summary>
 		[Browsable(true),ReadOnly(false),Category("Global Settings"),Description("Action to be taken (None 0, Move 1, Copy 2, Delete 3)")]
 		public int Action { get { return intAction;} set { intAction = value;} }
-		int intAction = 0;
+		int intAction = (int)BackupRestoreAction.None;
 
 		[Browsable(true),ReadOnly(false),Category("Global Settings"),Description("Include connection")]
 		public bool IncludeConnection { get { return boIncludeConnection;} set { boIncludeConnection = value;} }

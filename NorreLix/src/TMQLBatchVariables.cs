@@ -149,22 +149,22 @@ namespace NorreLix
                     case(0):
                         break;
                     case(1):
-                        int int1=int.Parse(Value,NumberStyles.Number,CultureInfo.CurrentCulture);
+                        int.Parse(Value,NumberStyles.Number,CultureInfo.CurrentCulture);
                         break;
                     case(2):
-                        long lng1=long.Parse(Value,NumberStyles.Number,CultureInfo.CurrentCulture);
+                        long.Parse(Value,NumberStyles.Number,CultureInfo.CurrentCulture);
                         break;
                     case(3):
-                        decimal dec1=decimal.Parse(Value,NumberStyles.Number,CultureInfo.CurrentCulture);
+                        decimal.Parse(Value,NumberStyles.Number,CultureInfo.CurrentCulture);
                         break;
                     case(4):
-                        DateTime dt1=DateTime.Parse(Value,CultureInfo.CurrentCulture);
+                        DateTime.Parse(Value,CultureInfo.CurrentCulture);
                         break;
                     case(5):
-                        char chr1 = char.Parse(Value);
+                        char.Parse(Value);
                         break;
                     case(6):
-                        bool bool1=bool.Parse(Value);
+                        bool.Parse(Value);
                         break;
                     default:
                         break;
@@ -213,22 +213,22 @@ namespace NorreLix
                     case(0): //string
                         break;
                     case(1): //integer
-                        int int1=int.Parse(Value,NumberStyles.Number,CultureInfo.CurrentCulture);
+                        int.Parse(Value,NumberStyles.Number,CultureInfo.CurrentCulture);
                         break;
                     case(2): //long integer
-                        long lng1=long.Parse(Value,NumberStyles.Number,CultureInfo.CurrentCulture);
+                        long.Parse(Value,NumberStyles.Number,CultureInfo.CurrentCulture);
                         break;
                     case(3): //decimal
-                        decimal dec1=decimal.Parse(Value,NumberStyles.Number,CultureInfo.CurrentCulture);
+                        decimal.Parse(Value,NumberStyles.Number,CultureInfo.CurrentCulture);
                         break;
                     case(4): //date
-                        DateTime dt1=DateTime.Parse(Value,CultureInfo.CurrentCulture);
+                        DateTime.Parse(Value,CultureInfo.CurrentCulture);
                         break;
                     case(5): //char
-                        char chr1 = char.Parse(Value);
+                        char.Parse(Value);
                         break;
                     case(6): //boolean
-                        bool flag1=bool.Parse(Value);
+                        bool.Parse(Value);
                         break;
                     default:
                         break;
