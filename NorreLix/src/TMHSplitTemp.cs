@@ -256,16 +256,16 @@ namespace NorreLix
                 }
 
                 DataRow newRow = dtHSplitTable.NewRow();
-                string FileLine = FileNameStartsWith;
+                string FileName = FileNameStartsWith;
                 for (j = 0; j < NoFields; j++)
                 {
                     newRow[j] = INRow[j];
                     if (j > 0)
-                        FileLine += Plus;
-                    FileLine += INRow[j];
+                        FileName += Plus;
+                    FileName += INRow[j];
                 }
-                FileLine += FileExtension; 
-                newStreamWriter = new StreamWriter(FileLine, false, INEncoding);
+                FileName += FileExtension; 
+                newStreamWriter = new StreamWriter(FileName, false, INEncoding);
                 // The key row, writer and counter are appended together once the file is open, so
                 // their indexes stay aligned.
                 dtHSplitTable.Rows.Add(newRow);

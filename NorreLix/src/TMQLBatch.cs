@@ -434,7 +434,7 @@ namespace NorreLix
         /// from Execute: no DLL date check, and the result is not stored on the line. BatchLineNo
         /// is the statement's first script line and makes DLL names unique per statement.
         /// </summary>
-        private void ParseQuery(TMQLBatchLine QueryString, bool ParseOnly, int BatchLineNo, bool FromExecute)
+        private void ParseQuery(TMQLBatchLine QueryLine, bool ParseOnly, int BatchLineNo, bool FromExecute)
         {
             try
             {
@@ -446,13 +446,13 @@ namespace NorreLix
                 {
                     TMQLStatement = new TMQLParser(TemplateRepository, DirectoryAssociations, GlobalAssociations, true, DLLNameStartsWith + BatchLineNo.ToString());
                     if (BatchVariables != null) TMQLStatement.BatchVariables = BatchVariables;
-                    TMQLStatement.ParseQuery(QueryString.CommandLine, false, true, DLLNameStartsWith + BatchLineNo.ToString());
+                    TMQLStatement.ParseQuery(QueryLine.CommandLine, false, true, DLLNameStartsWith + BatchLineNo.ToString());
                 }
                 else
                 {
                     TMQLStatement = new TMQLParser(TemplateRepository, DirectoryAssociations, GlobalAssociations, false, "");
                     if (BatchVariables != null) TMQLStatement.BatchVariables = BatchVariables;
-                    TMQLStatement.ParseQuery(QueryString.CommandLine, false, false, "");
+                    TMQLStatement.ParseQuery(QueryLine.CommandLine, false, false, "");
                 }
                 }
                 else
@@ -461,7 +461,7 @@ namespace NorreLix
                     {
                         TMQLStatement = new TMQLParser(TemplateRepository, DirectoryAssociations, GlobalAssociations, true, DLLNameStartsWith + BatchLineNo.ToString());
                         if (BatchVariables != null) TMQLStatement.BatchVariables = BatchVariables;
-                        TMQLStatement.ParseQuery(QueryString.CommandLine, bLateBinding, true, DLLNameStartsWith + BatchLineNo.ToString());
+                        TMQLStatement.ParseQuery(QueryLine.CommandLine, bLateBinding, true, DLLNameStartsWith + BatchLineNo.ToString());
                         // Flags a kept DLL that is older than LastModified, so a changed script is
                         // not run with code built from an earlier version.
                         CheckIfDLLExisitsAndDateTimeIsOK(TMQLStatement.CommandParsed.FunctionDLLName);
@@ -471,7 +471,7 @@ namespace NorreLix
                     {
                         TMQLStatement = new TMQLParser(TemplateRepository, DirectoryAssociations, GlobalAssociations, false, "");
                         if (BatchVariables != null) TMQLStatement.BatchVariables = BatchVariables;
-                        TMQLStatement.ParseQuery(QueryString.CommandLine, bLateBinding, false, "");
+                        TMQLStatement.ParseQuery(QueryLine.CommandLine, bLateBinding, false, "");
                     }
                 }
             }
@@ -544,7 +544,7 @@ namespace NorreLix
                     // Only Type 0 entries are copied to the Errors table. Other structured entries
                     // stay on the parser.
                     if (TMQLSError.Type == 0)
-                        AddParseError("Error", TMQLSError.Source, QueryString.Start, QueryString.End, TMQLSError.ErrorCode, TMQLSError.ErrorMessage);
+                        AddParseError("Error", TMQLSError.Source, QueryLine.Start, QueryLine.End, TMQLSError.ErrorCode, TMQLSError.ErrorMessage);
                 }
             }
             //Report all extension erros in structure
@@ -555,15 +555,15 @@ namespace NorreLix
                 foreach (TMStructuredError TMQLSError in TMQLStatementExt.CommandParsed.ErrorsStructures)
                 {
                     if (TMQLSError.Type == 0)
-                        AddParseError("Error", TMQLSError.Source, QueryString.Start, QueryString.End, TMQLSError.ErrorCode, TMQLSError.ErrorMessage);
+                        AddParseError("Error", TMQLSError.Source, QueryLine.Start, QueryLine.End, TMQLSError.ErrorCode, TMQLSError.ErrorMessage);
                 }
             }
             }
             if (!ParseOnly)
             {
                 // Index is 1-based, so Index - 1 addresses the same line in NormalizedLines.
-                NormalizedLines[QueryString.Index - 1].ParsedStatament = TMQLStatement;
-                if (TMQLStatement.CommandParsed.IsExtended) NormalizedLines[QueryString.Index - 1].ParsedStatamentExtended = TMQLStatementExt;
+                NormalizedLines[QueryLine.Index - 1].ParsedStatament = TMQLStatement;
+                if (TMQLStatement.CommandParsed.IsExtended) NormalizedLines[QueryLine.Index - 1].ParsedStatamentExtended = TMQLStatementExt;
             }
 
         }
@@ -925,12 +925,12 @@ namespace NorreLix
         /// </summary>
         private bool IsInLiterals(int INCharPos)
         {
-            int intCommandSecond = 0;
+            int intLiteralIndex = 0;
             int intAllLiteralsCount = AllLiterals.Count;
             if (!(intAllLiteralsCount > 0)) return false;
 
-            for (intCommandSecond = 0; intCommandSecond < intAllLiteralsCount; intCommandSecond++)
-                if (INCharPos >= AllLiterals[intCommandSecond].From && INCharPos <= AllLiterals[intCommandSecond].To) return true;
+            for (intLiteralIndex = 0; intLiteralIndex < intAllLiteralsCount; intLiteralIndex++)
+                if (INCharPos >= AllLiterals[intLiteralIndex].From && INCharPos <= AllLiterals[intLiteralIndex].To) return true;
 
             return false;
         }
