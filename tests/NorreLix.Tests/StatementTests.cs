@@ -7,7 +7,7 @@ using Xunit;
 
 namespace NorreLix.Tests
 {
-    // Each job runs as a caller runs a batch: CheckBatch, Execute, then the batch's results and the files written.
+    // Each test runs as a caller runs a batch: CheckBatch, Execute, then the batch's results and the files written.
     public class StatementTests
     {
         // One code folder for every batch of the tests: the generated where#.dll and function#.dll are loaded by name, so a
