@@ -71,7 +71,7 @@ public class ComboInfo
 			{
 				PasswC = 0;
 			}
-			BCalc = Convert.ToInt32(UByte ^ UKey);
+			BCalc = UByte ^ UKey;
 			BData[i] = Byte.Parse(BCalc.ToString());
 		}
 

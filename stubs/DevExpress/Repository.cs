@@ -1,5 +1,5 @@
 // Stand-in for DevExpress.XtraEditors.Repository (DevExpress WinForms, not available here): the editor settings that a
-// PropertyGridControl row takes as its RowEdit, with DevExpress's base types so that the casts to them hold.
+// PropertyGridControl row takes as its RowEdit.
 using DevExpress.XtraEditors.Controls;
 using DevExpress.XtraEditors.Mask;
 
@@ -17,20 +17,14 @@ namespace DevExpress.XtraEditors.Repository
         public MaskProperties Mask { get; } = new MaskProperties();
     }
 
-    public class RepositoryItemButtonEdit : RepositoryItemTextEdit
+    public class RepositoryItemLookUpEdit : RepositoryItemTextEdit
     {
         public TextEditStyles TextEditStyle { get; set; }
-    }
 
-    public class RepositoryItemLookUpEditBase : RepositoryItemButtonEdit
-    {
         public string DisplayMember { get; set; }
 
         public string ValueMember { get; set; }
-    }
 
-    public class RepositoryItemLookUpEdit : RepositoryItemLookUpEditBase
-    {
         public object DataSource { get; set; }
     }
 

@@ -518,7 +518,7 @@ namespace QuaraTia
 
                         MSSQLComm = new SqlCommand(strTemp, MSSQLConn);
                         if (FromDescription)
-                            MSSQLComm.Parameters.AddWithValue("@Description", (object)strDescription ?? string.Empty);
+                            MSSQLComm.Parameters.AddWithValue("@Description", strDescription ?? string.Empty);
                         MSSQLReader = MSSQLComm.ExecuteReader();
                         MSSQLReader.Read();
 
@@ -685,9 +685,9 @@ namespace QuaraTia
                 {
                     if (DisplayPropertyGrid.Rows[intPos].ChildRows[intRow].Properties.FieldName == "Nomenclature")
                     {
-                        ((RepositoryItemLookUpEditBase)NomenclatureLookUpEdit).DisplayMember = NomenclatureDataTable.Columns[1].Caption;
-                        ((RepositoryItemLookUpEditBase)NomenclatureLookUpEdit).ValueMember = NomenclatureDataTable.Columns[0].Caption;
-                        ((RepositoryItemButtonEdit)NomenclatureLookUpEdit).TextEditStyle = DevExpress.XtraEditors.Controls.TextEditStyles.DisableTextEditor;
+                        NomenclatureLookUpEdit.DisplayMember = NomenclatureDataTable.Columns[1].Caption;
+                        NomenclatureLookUpEdit.ValueMember = NomenclatureDataTable.Columns[0].Caption;
+                        NomenclatureLookUpEdit.TextEditStyle = DevExpress.XtraEditors.Controls.TextEditStyles.DisableTextEditor;
                        
                         DisplayPropertyGrid.Rows[intPos].ChildRows[intRow].Properties.RowEdit = NomenclatureLookUpEdit;
                         blFound = true;
@@ -711,9 +711,9 @@ namespace QuaraTia
                 {
                     if (DisplayPropertyGrid.Rows[intPos].ChildRows[intRow].Properties.FieldName == "Provider")
                     {
-                        ((RepositoryItemLookUpEditBase)ProviderLookUpEdit).DisplayMember = ProviderDataTable.Columns[1].Caption;
-                        ((RepositoryItemLookUpEditBase)ProviderLookUpEdit).ValueMember = ProviderDataTable.Columns[0].Caption;
-                        ((RepositoryItemButtonEdit)ProviderLookUpEdit).TextEditStyle = DevExpress.XtraEditors.Controls.TextEditStyles.DisableTextEditor;
+                        ProviderLookUpEdit.DisplayMember = ProviderDataTable.Columns[1].Caption;
+                        ProviderLookUpEdit.ValueMember = ProviderDataTable.Columns[0].Caption;
+                        ProviderLookUpEdit.TextEditStyle = DevExpress.XtraEditors.Controls.TextEditStyles.DisableTextEditor;
 
                         DisplayPropertyGrid.Rows[intPos].ChildRows[intRow].Properties.RowEdit = ProviderLookUpEdit;
                         blFound = true;
@@ -846,9 +846,9 @@ namespace QuaraTia
                 {
                     if (DisplayPropertyGrid.Rows[intPos].ChildRows[intRow].Properties.FieldName == "DocumentClassification")
                     {
-                        ((RepositoryItemLookUpEditBase)DocumentClassificationLookUpEdit).DisplayMember = DocumentClassificationDataTable.Columns[1].Caption;
-                        ((RepositoryItemLookUpEditBase)DocumentClassificationLookUpEdit).ValueMember = DocumentClassificationDataTable.Columns[0].Caption;
-                        ((RepositoryItemButtonEdit)DocumentClassificationLookUpEdit).TextEditStyle = DevExpress.XtraEditors.Controls.TextEditStyles.DisableTextEditor;
+                        DocumentClassificationLookUpEdit.DisplayMember = DocumentClassificationDataTable.Columns[1].Caption;
+                        DocumentClassificationLookUpEdit.ValueMember = DocumentClassificationDataTable.Columns[0].Caption;
+                        DocumentClassificationLookUpEdit.TextEditStyle = DevExpress.XtraEditors.Controls.TextEditStyles.DisableTextEditor;
 
                         DisplayPropertyGrid.Rows[intPos].ChildRows[intRow].Properties.RowEdit = DocumentClassificationLookUpEdit;
                         blFound = true;
@@ -873,9 +873,9 @@ namespace QuaraTia
                 {
                     if (DisplayPropertyGrid.Rows[intPos].ChildRows[intRow].Properties.FieldName == "Standard")
                     {
-                        ((RepositoryItemLookUpEditBase)StandardLookUpEdit).DisplayMember = StandardDataTable.Columns[1].Caption;
-                        ((RepositoryItemLookUpEditBase)StandardLookUpEdit).ValueMember = StandardDataTable.Columns[0].Caption;
-                        ((RepositoryItemButtonEdit)StandardLookUpEdit).TextEditStyle = DevExpress.XtraEditors.Controls.TextEditStyles.DisableTextEditor;
+                        StandardLookUpEdit.DisplayMember = StandardDataTable.Columns[1].Caption;
+                        StandardLookUpEdit.ValueMember = StandardDataTable.Columns[0].Caption;
+                        StandardLookUpEdit.TextEditStyle = DevExpress.XtraEditors.Controls.TextEditStyles.DisableTextEditor;
 
                         DisplayPropertyGrid.Rows[intPos].ChildRows[intRow].Properties.RowEdit = StandardLookUpEdit;
                         blFound = true;
@@ -899,9 +899,9 @@ namespace QuaraTia
                 {
                     if (DisplayPropertyGrid.Rows[intPos].ChildRows[intRow].Properties.FieldName == "Rush")
                     {
-                        ((RepositoryItemLookUpEditBase)RushLookUpEdit).DisplayMember = RushDataTable.Columns[1].Caption;
-                        ((RepositoryItemLookUpEditBase)RushLookUpEdit).ValueMember = RushDataTable.Columns[0].Caption;
-                        ((RepositoryItemButtonEdit)RushLookUpEdit).TextEditStyle = DevExpress.XtraEditors.Controls.TextEditStyles.DisableTextEditor;
+                        RushLookUpEdit.DisplayMember = RushDataTable.Columns[1].Caption;
+                        RushLookUpEdit.ValueMember = RushDataTable.Columns[0].Caption;
+                        RushLookUpEdit.TextEditStyle = DevExpress.XtraEditors.Controls.TextEditStyles.DisableTextEditor;
 
                         DisplayPropertyGrid.Rows[intPos].ChildRows[intRow].Properties.RowEdit = RushLookUpEdit;
                         blFound = true;
@@ -979,9 +979,9 @@ namespace QuaraTia
                 {
                     if (DisplayPropertyGrid.Rows[intPos].ChildRows[intRow].Properties.FieldName == "APFlipService")
                     {
-                        ((RepositoryItemLookUpEditBase)APFlipServiceLookUpEdit).DisplayMember = APFlipServiceDataTable.Columns[1].Caption;
-                        ((RepositoryItemLookUpEditBase)APFlipServiceLookUpEdit).ValueMember = APFlipServiceDataTable.Columns[0].Caption;
-                        ((RepositoryItemButtonEdit)APFlipServiceLookUpEdit).TextEditStyle = DevExpress.XtraEditors.Controls.TextEditStyles.DisableTextEditor;
+                        APFlipServiceLookUpEdit.DisplayMember = APFlipServiceDataTable.Columns[1].Caption;
+                        APFlipServiceLookUpEdit.ValueMember = APFlipServiceDataTable.Columns[0].Caption;
+                        APFlipServiceLookUpEdit.TextEditStyle = DevExpress.XtraEditors.Controls.TextEditStyles.DisableTextEditor;
 
                         DisplayPropertyGrid.Rows[intPos].ChildRows[intRow].Properties.RowEdit = APFlipServiceLookUpEdit;
                         blFound = true;
