@@ -2217,10 +2217,10 @@ namespace NorreLix
         }
 
         // Builds the output fields of the cloned connection from the TMKEEP output list.
-        private void TMKeepAdjustClonedConnection(TMConnection OUTConenction)
+        private void TMKeepAdjustClonedConnection(TMConnection OUTConnection)
         {
             int i = 0;
-            OUTConenction.FieldArray = new TMField[TMQLStatement.Output.Count];
+            OUTConnection.FieldArray = new TMField[TMQLStatement.Output.Count];
             TMField fa;
             foreach (TMOutput vTMO in TMQLStatement.Output)
             {
@@ -2261,16 +2261,16 @@ namespace NorreLix
                         else fa.Name = "FIELD" + i.ToString();
                     }
                 }
-                OUTConenction.FieldArray[i] = fa;
-                OUTConenction.Fields.Add(fa);
+                OUTConnection.FieldArray[i] = fa;
+                OUTConnection.Fields.Add(fa);
                 i++;
             }
-            OUTConenction.Count = i;
+            OUTConnection.Count = i;
             // Fixed-width layouts need new start and end positions after columns are dropped. The
             // profile type must be at least 3 characters long.
-            if (OUTConenction.Type.ToUpper().Substring(0, 3) == "FIX")
+            if (OUTConnection.Type.ToUpper().Substring(0, 3) == "FIX")
             {
-                OUTConenction.RecalculateFieldsStartEnd();
+                OUTConnection.RecalculateFieldsStartEnd();
             }
         }
 
