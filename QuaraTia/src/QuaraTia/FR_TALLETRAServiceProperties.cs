@@ -691,7 +691,7 @@ namespace QuaraTia
             dtEntries.Columns.Add("InsertFields", typeof(System.String));
             dtEntries.Columns.Add("InsertValues", typeof(System.String));
         }
-        private List<string> SQLDropDownValues(string ConenctionString, string CommandString)
+        private List<string> SQLDropDownValues(string ConnectionString, string CommandString)
         {
             // load a list in memory based on the first column of a SQL query
             List<string> Result = new List<string>();
@@ -699,7 +699,7 @@ namespace QuaraTia
 
             try
             {
-                DataConnection = new SqlConnection(ConenctionString);
+                DataConnection = new SqlConnection(ConnectionString);
                 DataConnection.Open();
                 SqlCommand Command = DataConnection.CreateCommand();
                 Command.CommandText = CommandString;
@@ -726,7 +726,7 @@ namespace QuaraTia
             }
         }
 
-        private System.Data.DataTable SQLLookUpEditValues(string ConenctionString, string CommandString)
+        private System.Data.DataTable SQLLookUpEditValues(string ConnectionString, string CommandString)
         {
             // load a two dimentional dataset in memory based on the values of a SQL query
             System.Data.DataSet Result = new System.Data.DataSet();
@@ -737,7 +737,7 @@ namespace QuaraTia
 
             try
             {
-                DataConnection = new SqlConnection(ConenctionString);
+                DataConnection = new SqlConnection(ConnectionString);
                 DataConnection.Open();
                 Command = DataConnection.CreateCommand();
                 Command.CommandText = CommandString;

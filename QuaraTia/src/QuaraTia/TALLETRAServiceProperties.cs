@@ -1137,7 +1137,7 @@ namespace QuaraTia
 
 
         #region SQL  drop down values
-        private List<string> SQLDropDownValues(string ConenctionString, string CommandString)
+        private List<string> SQLDropDownValues(string ConnectionString, string CommandString)
         {
             
             List<string> DropDownList = new List<string>();
@@ -1145,7 +1145,7 @@ namespace QuaraTia
             try
             {
 
-                dbConn = new SqlConnection(ConenctionString);
+                dbConn = new SqlConnection(ConnectionString);
                 dbConn.Open();
 
                 SqlCommand command = dbConn.CreateCommand();
@@ -1176,7 +1176,7 @@ namespace QuaraTia
 
 
         #region SQL  lookup values
-        private DataTable SQLLookUpEditValues(string ConenctionString, string CommandString)
+        private DataTable SQLLookUpEditValues(string ConnectionString, string CommandString)
         {
             // A Dataset object.
             DataSet objDataSet = new DataSet();
@@ -1192,7 +1192,7 @@ namespace QuaraTia
             try
             {
                 // Create a connection with the specified connection string.
-                dbConn = new SqlConnection(ConenctionString);
+                dbConn = new SqlConnection(ConnectionString);
 
                 // Open the connection.
                 dbConn.Open();
