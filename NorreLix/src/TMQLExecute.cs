@@ -1552,7 +1552,6 @@ namespace NorreLix
                     if (ExecuteWhere())
                     {
                         tmeStatistics.LinesProcessed++;
-                        i = 0;
                         values.Clear();
                         foreach (TMOutput vTMO in TMQLStatement.Output)
                         {
@@ -1583,7 +1582,6 @@ namespace NorreLix
                                     }
                                 }
                             }
-                            i++;
                         }
                         // With any aggregate, no per-record rows are added. A single row is built
                         // after the loop from the values of the last matching record.
@@ -1924,14 +1922,12 @@ namespace NorreLix
         {
             TempHSplit = new TMHSplitTemp(TMQLStatement);
             List<String> values;
-            int i;
             StreamWriter wr1;
             try
             {
                 // A missing input file ends the split quietly, with no result components.
                 if (!File.Exists(TMQLStatement.Connection.ConnectionString)) return;
                 values = new List<string>();
-                i = 0;
                 tmeStatistics.StartTime = System.DateTime.Now;
                 TMQLStatement.Connection.Open(true);
                 tmeStatistics.TotalBytes = TMQLStatement.Connection.TotalSizeInBytes;
@@ -1983,7 +1979,6 @@ namespace NorreLix
                                     values.Add(ExecuteFunction(vTMO.Index));
                                 }
                             }
-                            i++;
                         }
                         // The computed output values choose the component file. The original line
                         // is written unchanged.
